@@ -6,10 +6,9 @@ namespace Mivimex.Data
 
     using Mivimex.Data;
     using Mivimex.Data.Mapping;
-    using Mivimex.Diagnostics;
 
 
-    internal abstract class ActionQuery
+    internal abstract class ActionQuery : IDisposable
     {
         private ValueProvider _valueProvider;
 
@@ -95,5 +94,11 @@ namespace Mivimex.Data
         //
 
         public DbTableMapping TableMapping { get; protected set; }
+
+
+        public void Dispose()
+        {
+            _valueProvider = null;
+        }
     }
 }

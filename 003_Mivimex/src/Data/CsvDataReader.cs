@@ -5,7 +5,7 @@ namespace Mivimex.Data
     using System.Data.Common;
     using System.Collections;
     using System.Collections.Generic;
-    using System.Data.SqlServerCe;
+    //using System.Data.SqlServerCe;
     using System.Globalization;
     using System.IO;
     using System.Runtime.InteropServices;
@@ -13,7 +13,6 @@ namespace Mivimex.Data
 
     using Mivimex.Csv;
     using Mivimex.Data.Mapping;
-    using Mivimex.Diagnostics;
 
 
     /// <summary>

@@ -91,7 +91,7 @@ namespace Mivimex.Data
             }
         }
 
-        public static List<TItem> GetList<TItem>(IDataReader dataReader) where TItem : new()
+        public static List<TItem> GetList<TItem>(this IDataReader dataReader) where TItem : new()
         {
             if (dataReader == null)
             {
@@ -163,7 +163,7 @@ namespace Mivimex.Data
         /// <summary>
         /// Field ordinals and properties are looked up for this single record.
         /// </summary>
-        public static TItem GetObject<TItem>(IDataRecord dataRecord)
+        public static TItem GetObject<TItem>(this IDataRecord dataRecord)
             where TItem : new()
         {
             Dictionary<string, int> ordinals = DataHelper.GetOrdinals(dataRecord);

@@ -781,9 +781,9 @@ namespace Mivimex.Data
                         {
                             context.NotifyErrors(errors);
 
-                            // Under Abort the loop stops before Inserted is sent for the failing
+                            // Under Break the loop stops before Inserted is sent for the failing
                             // type and skips the remaining types, but Completed is still sent.
-                            if (context.OnErrorAction == OnErrorAction.Abort)
+                            if (context.OnErrorAction == OnErrorAction.Break)
                             {
                                 break;
                             }
@@ -791,7 +791,7 @@ namespace Mivimex.Data
                     }
 
                     // Inserted is also sent after a delegate ran, and after errors collected under
-                    // an action other than Abort.
+                    // an action other than Break.
                     context.NotifyStage(CsvSourceStage.Inserted, this, mt);
                 }
 
@@ -1009,9 +1009,9 @@ namespace Mivimex.Data
                         }
                         list.Add(ex);
 
-                        // Abort keeps the failing exception and stops. Any other action goes on
+                        // Break keeps the failing exception and stops. Any other action goes on
                         // with the next record and collects every error.
-                        if (action == OnErrorAction.Abort)
+                        if (action == OnErrorAction.Break)
                         {
                             break;
                         }

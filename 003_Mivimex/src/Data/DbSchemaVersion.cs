@@ -2,7 +2,6 @@ namespace Mivimex.Data
 {
     using System;
 
-    using Mivimex.Diagnostics;
 
 
     /// <summary>
