@@ -5,7 +5,7 @@ namespace Mivimex.Data
     using System.Data.Common;
     using System.Collections;
     using System.Collections.Generic;
-    //using System.Data.SqlServerCe;
+    using System.Data.SqlServerCe;
     using System.Globalization;
     using System.IO;
     using System.Runtime.InteropServices;

@@ -21,7 +21,7 @@ namespace Mivimex.Data
         /// </summary>
         /// <param name="path">Le chemin du fichier de base de données SqlServerCe.</param>
         public SqlCeManager(String path)
-            : this(DbFactory.GetSqlCeFactory(), path)
+            : this((SqlCeFactory)DbFactory.GetSqlCeFactory(), path)
         {
         }
 
