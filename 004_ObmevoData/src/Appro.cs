@@ -1,7 +1,6 @@
 using System;
 using Mivimex.ComponentModel;
 using Mivimex.Data.Mapping;
-using Mivimex.ComponentModel.Csv;
 
 namespace Obmevo.Data
 {

@@ -119,13 +119,13 @@ namespace Obmevo.Data {
         public virtual void NotifyStage(CsvSourceStage stage, DbManager manager, Type type) {
             Dossier dossier;
             switch (stage) {
-                case CsvSourceStage.Beginning:
+                case CsvSourceStage.Initialized:
                     // Only the secondary count is set; the caller keeps control of MainCount.
                     if (_notifier != null)
                         _notifier.SecondaryCount = _types.Length;
                     break;
 
-                case CsvSourceStage.Progressing:
+                case CsvSourceStage.Inserted:
                     // ImportDossier returns silently when the table is empty. This check turns a
                     // missing Dossier row into a failure before the next table is read.
                     if (type == typeof(Dossier)) {
@@ -220,8 +220,8 @@ namespace Obmevo.Data {
                 return;
 
             // Stages are inserted before the link rows that refer to them.
-            manager.Insert(stades);
-            manager.Insert(cultures);
+            manager.Insert<StadeVegetatif>(stades);
+            manager.Insert<CultureStadeVegetatif>(cultures);
         }
 
         private void ImportVarietes(DbManager manager, Type type) {
@@ -242,8 +242,8 @@ namespace Obmevo.Data {
                 return;
 
             // Varieties are inserted before the link rows that refer to them.
-            manager.Insert(varietes);
-            manager.Insert(cultures);
+            manager.Insert<Variete>(varietes);
+            manager.Insert<CultureVariete>(cultures);
         }
 
         #endregion

@@ -73,8 +73,8 @@ namespace Obmevo.Data
                 });
             // Rules copy the statement ID values as they are before the statements are inserted.
             var reglesPhrases = GetReglesPhrasesRisque(phrasesRisque);
-            manager.Insert(phrasesRisque);
-            manager.Insert(reglesPhrases);
+            manager.Insert<PhraseRisque>(phrasesRisque);
+            manager.Insert<ReglePhraseRisque>(reglesPhrases);
         }
 
         /// <summary>

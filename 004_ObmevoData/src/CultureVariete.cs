@@ -1,5 +1,4 @@
 using Mivimex.Data.Mapping;
-using Mivimex.ComponentModel.Csv;
 
 namespace Obmevo.Data
 {

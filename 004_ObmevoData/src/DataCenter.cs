@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Obmevo.Utils;
+using AppContext = Obmevo.Utils.AppContext;
 using Mivimex.IO;
 
 namespace Obmevo.Data
@@ -399,7 +400,7 @@ namespace Obmevo.Data
         public static void ImportPbf(PbfInfo pbfInfo, ProgressNotifier notifier)
         {
             if (pbfInfo == null) throw new ArgumentNullException("pbfInfo");
-            if (pbfInfo.Dossier.Compatibilite != PbfCompatibilityEnum.OK)
+            if (pbfInfo.Dossier.Compatibilite != PbfCompatibility.Ok)
                 throw new PbfCompatibilityException(pbfInfo.Dossier.Compatibilite);
 
             string radical = pbfInfo.Dossier.RadicalAppliPC;
@@ -670,7 +671,7 @@ namespace Obmevo.Data
         public static void SynchronizeFromPc(PbfInfo newPbfInfo, ProgressNotifier notifier)
         {
             if (newPbfInfo == null) throw new ArgumentNullException("newPbfInfo");
-            if (newPbfInfo.Dossier.Compatibilite != PbfCompatibilityEnum.OK)
+            if (newPbfInfo.Dossier.Compatibilite != PbfCompatibility.Ok)
                 throw new PbfCompatibilityException(newPbfInfo.Dossier.Compatibilite);
 
             string radical = newPbfInfo.Dossier.RadicalAppliPC;

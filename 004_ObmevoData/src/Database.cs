@@ -9,8 +9,6 @@ using Mivimex;
 using Mivimex.ComponentModel;
 using Mivimex.Linq;
 using Mivimex.Data;
-using Mivimex.Xml;
-using Mivimex.Xml.Linq;
 
 namespace Obmevo.Data
 {

@@ -1,6 +1,5 @@
 using System;
 using Mivimex.Data.Mapping;
-using Mivimex.ComponentModel.Csv;
 
 namespace Obmevo.Data
 {

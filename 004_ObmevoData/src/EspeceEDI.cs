@@ -1,5 +1,4 @@
 using System;
-using Mivimex.ComponentModel.Csv;
 using Mivimex.Data.Mapping;
 
 namespace Obmevo.Data

@@ -1,7 +1,6 @@
 using System;
 using Mivimex.ComponentModel;
 using Mivimex.Data.Mapping;
-using Mivimex.Data.Mapping.CsvParsers;
 
 namespace Obmevo.Data
 {
@@ -93,7 +92,7 @@ namespace Obmevo.Data
         /// InterIndex.
         /// </summary>
         [DbColumn]
-        [CsvColumn(Parser=typeof(Obmevo.Data.Mapping.CsvParsers.InterIndexCsvParser), Computed=true)]
+        [CsvColumn(Parser=typeof(InterIndexCsvParser), Computed=true)]
         [JsonColumn(Name = "InterIndex")]
         public int Ordre
         {

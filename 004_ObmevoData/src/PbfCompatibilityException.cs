@@ -1,5 +1,6 @@
 using System;
 using Obmevo.Utils;
+using AppContext = Obmevo.Utils.AppContext;
 
 namespace Obmevo.Data
 {

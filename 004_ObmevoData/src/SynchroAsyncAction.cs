@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Mivimex;
 using Obmevo.Utils;
+using AppContext = Obmevo.Utils.AppContext;
 
 namespace Obmevo.Data {
 

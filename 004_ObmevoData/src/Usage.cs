@@ -35,7 +35,7 @@ namespace Obmevo.Data
         /// RETRAIT_USAGE goes through BooleanCsvParser instead of the default conversion.
         /// </summary>
         [DbColumn]
-        [CsvColumn(Name="RETRAIT_USAGE", Parser=typeof(Mivimex.Data.Mapping.CsvParsers.BooleanCsvParser))]
+        [CsvColumn(Name="RETRAIT_USAGE", Parser=typeof(BooleanCsvParser))]
         [JsonColumn(Name = "EndOfUse")]
         public bool Retrait { get; set; }
 

@@ -1,5 +1,4 @@
 using System;
-using Obmevo.IO;
 
 namespace Obmevo.Data
 {

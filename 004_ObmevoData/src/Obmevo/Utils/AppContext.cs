@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using Obmevo.Globalization;
 using Mivimex.IO;
 using Mivimex.Logging;
 using Mivimex.Reflection;
@@ -33,7 +32,7 @@ namespace Obmevo.Utils
 			AppProgramPath = programFile.DirectoryName;
 			// Takes the first folder below the root and trims digits from both of its ends. For
 			// example, "\Disk2\Prog" gives "Disk".
-			HardDiskName = AppProgramPath.Split('\\')[1].Trim("0123456789".ToCharArray());
+			HardDiskName = AppProgramPath.Split(Path.DirectorySeparatorChar)[1].Trim("0123456789".ToCharArray());
 			Trace.Listeners.Clear();
 			// The log sits next to the program with a .log extension. For example,
 			// "\Disk2\Prog\App.exe" gives "\Disk2\Prog\App.log".
