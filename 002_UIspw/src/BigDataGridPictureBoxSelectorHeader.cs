@@ -1,6 +1,5 @@
 using System;
 using Dravator.Framework.Windows.Forms;
-using UIspw.Properties;
 using System.Windows.Forms;
 
 namespace UIspw

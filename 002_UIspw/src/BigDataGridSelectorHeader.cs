@@ -1,6 +1,5 @@
 using System;
 using Dravator.Framework.Windows.Forms;
-using UIspw.Properties;
 using System.Windows.Forms;
 
 namespace UIspw
@@ -21,6 +20,21 @@ namespace UIspw
         #endregion
 
         #region Méthodes
+
+        protected override object GetValue()
+        {
+            // Only Checked reads as true, so Indeterminate reads as false.
+            return (_checkBox.CheckState == CheckState.Checked);
+        }
+
+        protected override void SetValue(object value)
+        {
+            // Non-bool values, null included, leave the selection state unchanged.
+            if (value is bool)
+            {
+                _checkBox.CheckState = ((bool)value ? CheckState.Checked : CheckState.Unchecked);
+            }
+        }
 
         /// <summary>
         /// Fires for every check state change, including ones made in code. The grid is told the

@@ -23,17 +23,17 @@ namespace UIspw
         {
             object result = null;
             // The dialog's result object is discarded.
-            return ShowDialogEx(builderType, null, out result);
+            return ShowDialogEx(builderType, null, ref result);
         }
 
         public static DialogResult ShowDialogEx(this BuilderTypeWithActiveFormsStack builderType, Object data)
         {
             object result = null;
-            return ShowDialogEx(builderType, data, out result);
+            return ShowDialogEx(builderType, data, ref result);
         }
 
 
-        public static DialogResult ShowDialogEx(this BuilderTypeWithActiveFormsStack builderType, Object data, out Object result)
+        public static DialogResult ShowDialogEx(this BuilderTypeWithActiveFormsStack builderType, Object data, ref Object result)
         {
             try
             {

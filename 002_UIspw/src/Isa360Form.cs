@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using Lanlavik.Windows.Forms;
+using Lanlavik.Progiciel.Windows.Forms;
 
 namespace UIspw {
     /// <summary>

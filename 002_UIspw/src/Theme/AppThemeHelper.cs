@@ -177,6 +177,12 @@ namespace UIspw.Theme
         /// <exception cref="System.ArgumentException">
         /// If themeItemType is not an inheritor of AppThemeItem.
         /// </exception>
+        public static TThemeItem GetThemeItem<TThemeItem>()
+            where TThemeItem : AppThemeItem
+        {
+            return (TThemeItem)GetThemeItem(typeof(TThemeItem));
+        }
+
         public static AppThemeItem GetThemeItem(Type themeItemType)
         {
             if (themeItemType == null)
