@@ -14,6 +14,7 @@ using Dravator.Framework.Windows.Forms;
 using Obmevo.Data;
 using Obmevo.Forms;
 using Obmevo.Utils;
+using AppContext = Obmevo.Utils.AppContext;
 using Mivimex.Logging;
 using UIspw;
 using UIspw.Theme;
@@ -71,7 +72,7 @@ namespace Obmevo
 
                 // Set before ApplicationManager.Initialize, which reads AppContext.Instance.
                 StringResources.Instance = new AppStringResources();
-                AppContext.Instance = new AppContext();
+                AppContext.Instance = new AppContext(true);
 
                 // Logs and shows exceptions from any thread. The process still terminates
                 // afterwards.
@@ -254,7 +255,7 @@ namespace Obmevo
             {
                 var dossier = dossiers[0];
 
-                if (dossier.Compatibilite != PbfCompatibility.Compatible)
+                if (dossier.Compatibilite != PbfCompatibility.Ok)
                     throw new PbfCompatibilityException(dossier.Compatibilite);
 
                 var res = MsgHelper.ConfirmImportPbf(dossier.Nom);

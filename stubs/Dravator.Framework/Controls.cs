@@ -59,8 +59,8 @@ namespace Dravator.Framework.Windows.Forms
         protected BigControlBase(Control originalInputControl, Control originalInfoControl, Control parentToAttach, VisibleElementsEnum visibleElements)
         {
             _visibleElements = visibleElements;
-            _captionPanel = new CurvedPanel { BorderWidth = 0, CurveStyle = CurveStyleEnum.None, IsReallyTransparent = true };
-            _inputControlPanel = new CurvedPanel { BorderWidth = 0, CurveStyle = CurveStyleEnum.None, IsReallyTransparent = true };
+            _captionPanel = new CurvedPanel { BorderWidth = 0, CurveStyle = CurveStyleEnum.None };
+            _inputControlPanel = new CurvedPanel { BorderWidth = 0, CurveStyle = CurveStyleEnum.None };
             Controls.Add(_captionPanel);
             Controls.Add(_inputControlPanel);
 

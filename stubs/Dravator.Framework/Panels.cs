@@ -126,7 +126,7 @@ namespace Dravator.Framework.Windows.Forms
             get { return _borderWidth; }
         }
 
-        /// <summary>When set, the panel paints no background and shows its parent through.</summary>
+        /// <summary>When set, the panel paints no shape of its own, only its parent's colour.</summary>
         public bool IsReallyTransparent
         {
             get { return _isReallyTransparent; }
@@ -172,11 +172,15 @@ namespace Dravator.Framework.Windows.Forms
 
         protected override void OnPaintBackground(PaintEventArgs e)
         {
+            Color outside = Parent != null ? Parent.BackColor : BackColor;
             if (_isReallyTransparent)
             {
+                using (var brush = new SolidBrush(outside))
+                {
+                    e.Graphics.FillRectangle(brush, ClientRectangle);
+                }
                 return;
             }
-            Color outside = Parent != null ? Parent.BackColor : BackColor;
             using (var brush = new SolidBrush(outside))
             {
                 e.Graphics.FillRectangle(brush, ClientRectangle);

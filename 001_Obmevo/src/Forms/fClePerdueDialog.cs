@@ -9,7 +9,6 @@ using Lanlavik.Windows.Forms;
 using Dravator.Framework.Drawing;
 using UIspw;
 using UIspw.Theme;
-using Mivimex.Model;
 using System.Drawing;
 
 namespace Obmevo.Forms
@@ -187,7 +186,7 @@ namespace Obmevo.Forms
 
                 // Toggle buttons stay pressed, which shows the current pick.
                 button.IsToggle = true;
-                button.InfoControl.TextAlign = ContentAlignment.TopCenter;
+                ((Label)button.InfoControl).TextAlign = ContentAlignment.TopCenter;
 
                 ControlsSizeHelper.SetPercentOfParentSize(button, 75, 0);
                 ControlsSizeHelper.MagnetToParent(button, ControlsSizeHelper.MagneticAlign.HorizontalCenter);

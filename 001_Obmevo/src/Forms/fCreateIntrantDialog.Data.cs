@@ -624,8 +624,8 @@ namespace Obmevo.Forms
             get
             {
                 FamilleApproEnum famille = _appProperties.GetFamilleAppro(Appro.IDFamille);
-                // Only NPK fertilisers and calcium amendments carry a product type.
-                return (famille == FamilleApproEnum.FertilisantNPK) || (famille == FamilleApproEnum.AmendementCalcique);
+                // Only organic matters and sludges carry a product type.
+                return (famille == FamilleApproEnum.MatieresOrganiques) || (famille == FamilleApproEnum.Boues);
             }
         }
 
@@ -634,8 +634,8 @@ namespace Obmevo.Forms
             get
             {
                 TypeUniteEnum type = _appProperties.GetTypeUnite(Appro.IDUnite);
-                // True when the unit is counted in thousands of seeds.
-                return (type == TypeUniteEnum.MillierGraine);
+                // True when the unit is the seed dose.
+                return (type == TypeUniteEnum.DoseSemence);
             }
         }
 

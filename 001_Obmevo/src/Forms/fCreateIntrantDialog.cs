@@ -11,7 +11,6 @@ using Dravator.Framework.Drawing;
 using Dravator.Framework.Windows.Forms;
 using UIspw.Theme;
 
-using Obmevo.Core.Controls;
 using Obmevo.Data;
 using Obmevo.Utils;
 
@@ -748,7 +747,7 @@ namespace Obmevo.Forms
       // The grid holds a single record (see BindTeneurs), hence one visible row and no selection.
       _contentBigGrid.MaxVisibleRows = 1;
       _contentBigGrid.HeaderMaxLines = 1;
-      _contentBigGrid.SelectionMode = BigDataGrid.SelectionType.Disabled;
+      _contentBigGrid.SelectionMode = BigDataGrid.SelectionType.OneRow;
 
       LayoutFertilisantPanel();
     }

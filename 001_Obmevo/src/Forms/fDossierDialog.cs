@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Lanlavik;
 
 using Dravator.Framework.Drawing;
-using Dravator.Framework.Tools;
 using Dravator.Framework.Windows.Forms;
 
 using Mivimex.ComponentModel;
@@ -80,7 +79,7 @@ namespace Obmevo.Forms
       _titleBar.Text = _args.TitleText;
       _infoLabel.Text = _args.InfoText;
 
-      _dossiersBigGrid.SelectionMode = _args.MultiSelection ? BigDataGrid.SelectionType.MultiSelect : BigDataGrid.SelectionType.OneSelect;
+      _dossiersBigGrid.SelectionMode = _args.MultiSelection ? BigDataGrid.SelectionType.MultiChecked : BigDataGrid.SelectionType.OneRow;
 
       _dossiersBigGrid.SetColumns(GetDossierDataGridColumns(_args));
       BindDossiers(_args.Dossiers);
@@ -124,8 +123,8 @@ namespace Obmevo.Forms
           // the label's previous text.
           switch(incompatibles[0].Compatibilite)
           {
-            case PbfCompatibility.CEOutdated: this._msgLabel.Text = ApplicationResources.Instance.GetString("DossierDialog.sCEOutdated", Utils.AppContext.Instance.BoxName); break;
-            case PbfCompatibility.PCOutdated: this._msgLabel.Text = ApplicationResources.Instance.GetString("DossierDialog.sPCOutdated"); break;
+            case PbfCompatibility.CEOutDated: this._msgLabel.Text = ApplicationResources.Instance.GetString("DossierDialog.sCEOutdated", Utils.AppContext.Instance.BoxName); break;
+            case PbfCompatibility.PCOutDated: this._msgLabel.Text = ApplicationResources.Instance.GetString("DossierDialog.sPCOutdated"); break;
             case PbfCompatibility.Incompatible: this._msgLabel.Text = ApplicationResources.Instance.GetString("DossierDialog.sIncompatible"); break;
           }
         }
@@ -145,7 +144,7 @@ namespace Obmevo.Forms
       // Sorted by application name, then file name, then date.
       view.ApplySort("NomAppliPC, Nom, PbfDate");
 
-      _dossiersBigGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.AsNeeded;
+      _dossiersBigGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.Auto;
       _dossiersBigGrid.ShowEmptyRows = false;
       _dossiersBigGrid.DataSource = view;
       // Nothing is preselected, so OK stays disabled until the user picks something.
@@ -230,10 +229,10 @@ namespace Obmevo.Forms
       this._dossiersBigGrid = new BigDataGrid(parent, GetDossierDataGridColumns(null));
       this._dossiersBigGrid.CurveStyle = Dravator.Framework.Windows.Forms.CurvedPanel.CurveStyleEnum.Pucker;
       this._dossiersBigGrid.HeaderMaxLines = 2;
-      this._dossiersBigGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.Always;
+      this._dossiersBigGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.Yes;
       // At most 5 rows are shown; longer lists scroll.
       this._dossiersBigGrid.MaxVisibleRows = _maxDossiers;
-      this._dossiersBigGrid.SelectionMode = BigDataGrid.SelectionType.OneSelect;
+      this._dossiersBigGrid.SelectionMode = BigDataGrid.SelectionType.OneRow;
 
       this._resultBar = new BigResultBarOkCancel();
       parent.Controls.Add(this._resultBar);

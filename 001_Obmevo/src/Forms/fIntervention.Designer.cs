@@ -632,15 +632,15 @@ namespace Obmevo.Forms
                         case "NomAppro":
                             types = new List<TypeAlerteSaisie>
                             {
-                                TypeAlerteSaisie.ApproNonHomologueOuAUtiliserAvecReserve,
-                                TypeAlerteSaisie.ApproNonHomologueOuNonAUtiliser
+                                TypeAlerteSaisie.ApproMelange,
+                                TypeAlerteSaisie.ApproHomologation
                             };
                             break;
                         case "Dose":
                         case "Quantite":
                             types = new List<TypeAlerteSaisie>
                             {
-                                TypeAlerteSaisie.DoseHomologueDepassee
+                                TypeAlerteSaisie.ApproDoseHomologuee
                             };
                             break;
                         default:

@@ -341,8 +341,8 @@ namespace Obmevo.Forms
             _plotDataGrid = new BigDataGrid(plotPanel, GetPlotDataGridColumns());
             _plotDataGrid.CurveStyle = CurvedPanel.CurveStyleEnum.Normal;
             _plotDataGrid.HeaderMaxLines = 2;
-            _plotDataGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.Always;
-            _plotDataGrid.SelectionMode = BigDataGrid.SelectionType.Multiple;
+            _plotDataGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.Yes;
+            _plotDataGrid.SelectionMode = BigDataGrid.SelectionType.MultiChecked;
             // The plot grid shows at most four rows before scrolling. The supply grid shows three.
             _plotDataGrid.MaxVisibleRows = _maxPlots;
 
@@ -401,8 +401,8 @@ namespace Obmevo.Forms
             _supplyDataGrid = new BigDataGrid(supplyPanel, GetSupplyDataGridColumns());
             _supplyDataGrid.CurveStyle = CurvedPanel.CurveStyleEnum.Normal;
             _supplyDataGrid.HeaderMaxLines = 2;
-            _supplyDataGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.Always;
-            _supplyDataGrid.SelectionMode = BigDataGrid.SelectionType.Multiple;
+            _supplyDataGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.Yes;
+            _supplyDataGrid.SelectionMode = BigDataGrid.SelectionType.MultiChecked;
             _supplyDataGrid.MaxVisibleRows = _maxSupplies;
 
             _supplyAddBigButton = new BigButton(AlphaImage.GetAlphaImageFromApplicationResource("I_PLUS_HOVER.png"), AlphaImage.GetAlphaImageFromApplicationResource("I_PLUS_HOVER.png"), null, supplyPanel, BigControlBase.VisibleElementsEnum.Input);
@@ -756,7 +756,7 @@ namespace Obmevo.Forms
             AlerteSaisie alerte = alertes[0];
             // The alert for an input that is not approved or not to be used gets the taller box,
             // 80 percent against 60.
-            double percentHeight = alerte.TypeAlerte == TypeAlerteSaisie.ApproNonHomologueOuNonAUtiliser ? 80 : 60;
+            double percentHeight = alerte.TypeAlerte == TypeAlerteSaisie.ApproHomologation ? 80 : 60;
             BigMessageBox.Show(alerte.Message, alerte.Titre, percentHeight);
         }
 

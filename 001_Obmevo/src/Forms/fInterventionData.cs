@@ -439,10 +439,10 @@ namespace Obmevo.Forms
 			{
 				// Sur Géofolia, les cible ne sont disponibles que pour les appro de type Phyto
 				FamilleAppro familleAppro = _db.GetFamilleAppro(interventionAppro.IDFamilleAppro);
-				TypeFamilleApproEnum typeFamilleAppro = familleAppro != null ? _appProperties.GetTypeFamilleAppro(familleAppro.IDTypeFamille) : TypeFamilleApproEnum.Autre;
+				TypeFamilleApproEnum typeFamilleAppro = familleAppro != null ? _appProperties.GetTypeFamilleAppro(familleAppro.IDTypeFamille) : TypeFamilleApproEnum.Divers;
 				
 				// Si on a pas un appro qui ne soit pas phyto
-				if (typeFamilleAppro != TypeFamilleApproEnum.Phyto)
+				if (typeFamilleAppro != TypeFamilleApproEnum.Phytosanitaire)
 					return new List<Cible>();
 			}
 			
@@ -636,43 +636,43 @@ namespace Obmevo.Forms
 			if (_appProperties is GeofoliaProperties)
 			{
 				// Toujours présent pour surface parcellaire	
-				result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SurfaceParcellaire));
+				result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.ST));
 				
 				Operation operation = _db.GetOperation(Intervention.IDOperation);
 				TypeOperationEnum type = _appProperties.GetTypeOperation(operation);
 
 				switch (type)
 				{
-					case TypeOperationEnum.Fertilisant:
+					case TypeOperationEnum.Fertilisation:
 						if (parcelle.SPEFumier != 0)
-							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SpeFumier));
+							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SPEFumier));
 
 						if (parcelle.SPELisier != 0)
-							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SpeLisier));
+							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SPELiser));
 
 						if (parcelle.SPEFumier != 0 || parcelle.SPELisier != 0)
-							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SpeFumierLisier));
+							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SPELiserFumier));
 
 						if (parcelle.SPEAutre != 0)
-							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SpeAutreMineralOrganique));
+							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SPEAutre));
 
 						if (parcelle.SNE != 0)
-							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.Sne));
+							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SNE));
 
 						break;
 					
-					case TypeOperationEnum.PhytoSanitaire:
+					case TypeOperationEnum.Phytosanitaire:
 						if (parcelle.SZNT5 != 0)
-							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SZNT5));
+							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.ZNT5));
 
 						if (parcelle.SZNT20 != 0)
-							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SZNT20));
+							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.ZNT20));
 
 						if (parcelle.SZNT50 != 0)
-							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SZNT50));
+							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.ZNT50));
 
 						if (parcelle.SZNT100 != 0)
-							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SZNT100));
+							result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.ZNT100));
 						
 						break;
 				}
@@ -681,26 +681,26 @@ namespace Obmevo.Forms
 			{
 				// SurfacePac parcel
 				if (parcelle.Surface != 0)
-					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SurfaceParcellaire));
+					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.ST));
 					
 				// SAU de la parcelle
 				if (parcelle.SPEFumier != 0)
-					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SpeFumier));
+					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SPEFumier));
 					
 				if (parcelle.SPELisier != 0)
-					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SpeLisier));
+					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SPELiser));
 					
 				if (parcelle.SPEFumier != 0 || parcelle.SPELisier != 0)
-					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SpeFumierLisier));
+					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SPELiserFumier));
 
 				if (parcelle.SPEFiente != 0)
-					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SpeFiente));
+					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SPEFiente));
 
 				if (parcelle.SNE != 0)
-					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.Sne));
+					result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SNE));
 
 				// Toujours présent pour SAU	
-				result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SAU));
+				result.AddRange(typesSurface.Where(ts => _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.Autre));
 			}
 			
 			// OrderBy is stable, so types sharing the same Ordre keep the order in which they were
@@ -1031,7 +1031,7 @@ namespace Obmevo.Forms
 			// Ne concerne que Géofolia à ce jour
 			if (_appProperties is GeofoliaProperties && typeOperation != oldTypeOperation)
 			{
-				TypeSurface typeSurfaceParcellaire = _db.TypesSurface.FirstOrDefault(delegate(TypeSurface ts) { return _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.SurfaceParcellaire; });
+				TypeSurface typeSurfaceParcellaire = _db.TypesSurface.FirstOrDefault(delegate(TypeSurface ts) { return _appProperties.GetTypeSurface(ts) == TypeSurfaceEnum.ST; });
 
 				if (typeSurfaceParcellaire == null)
 					return;
@@ -1300,48 +1300,48 @@ namespace Obmevo.Forms
 			// Types without a case here, such as SAU, leave the worked area unchanged.
 			switch (_appProperties.GetTypeSurface(interventionParcelle.IDTypeSurface))
 			{
-				case TypeSurfaceEnum.SurfaceParcellaire:
+				case TypeSurfaceEnum.ST:
 					interventionParcelle.SurfaceTravaillee = parcelle.Surface;
 					break;
 				
-				case TypeSurfaceEnum.SpeFumier:
+				case TypeSurfaceEnum.SPEFumier:
 					interventionParcelle.SurfaceTravaillee = parcelle.SPEFumier;
 					break;
 				
-				case TypeSurfaceEnum.SpeLisier:
+				case TypeSurfaceEnum.SPELiser:
 					interventionParcelle.SurfaceTravaillee = parcelle.SPELisier;
 					break;
 				
-				case TypeSurfaceEnum.SpeFumierLisier:
+				case TypeSurfaceEnum.SPELiserFumier:
 					// Example: 3 manure + 2 slurry gives 5.
 					interventionParcelle.SurfaceTravaillee = parcelle.SPEFumier + parcelle.SPELisier;
 					break;
 					
-				case TypeSurfaceEnum.SpeFiente:
+				case TypeSurfaceEnum.SPEFiente:
 					interventionParcelle.SurfaceTravaillee = parcelle.SPEFiente;
 					break;
 					
-				case TypeSurfaceEnum.SpeAutreMineralOrganique:
+				case TypeSurfaceEnum.SPEAutre:
 					interventionParcelle.SurfaceTravaillee = parcelle.SPEAutre;
 					break;
 					
-				case TypeSurfaceEnum.SZNT5:
+				case TypeSurfaceEnum.ZNT5:
 					interventionParcelle.SurfaceTravaillee = parcelle.SZNT5;
 					break;
 					
-				case TypeSurfaceEnum.SZNT20:
+				case TypeSurfaceEnum.ZNT20:
 					interventionParcelle.SurfaceTravaillee = parcelle.SZNT20;
 					break;
 					
-				case TypeSurfaceEnum.SZNT50:
+				case TypeSurfaceEnum.ZNT50:
 					interventionParcelle.SurfaceTravaillee = parcelle.SZNT50;
 					break;
 					
-				case TypeSurfaceEnum.SZNT100:
+				case TypeSurfaceEnum.ZNT100:
 					interventionParcelle.SurfaceTravaillee = parcelle.SZNT100;
 					break;
 					
-				case TypeSurfaceEnum.Sne:
+				case TypeSurfaceEnum.SNE:
 					interventionParcelle.SurfaceTravaillee = parcelle.SNE;
 					break;
 			}

@@ -362,7 +362,7 @@ namespace Obmevo.Forms
 
             // actualiser la grille
 
-            _approsBigGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.CanHide;
+            _approsBigGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.Auto;
             _approsBigGrid.ShowEmptyRows = false;
             _approsBigGrid.DataSource = appros;
             // The selection was read before DataSource was replaced. Reapplying it keeps ticks
@@ -512,10 +512,10 @@ namespace Obmevo.Forms
             {
                 CurveStyle = CurvedPanel.CurveStyleEnum.toutBas,
                 HeaderMaxLines = 2,
-                HaveVerticalScrollBar = BigDataGrid.Visibility.CanShow,
+                HaveVerticalScrollBar = BigDataGrid.Visibility.Auto,
                 VerticalScrollBarButtons = BigDataGrid.ScrollBarButtons.NextPreviousPage,
                 MaxVisibleRows = _maxAppros,
-                SelectionMode = BigDataGrid.SelectionType.MANY_ITEMS_WITH_CHECK_BOX
+                SelectionMode = BigDataGrid.SelectionType.MultiChecked
             };
 
             // ligne d'information soit sur la sélection en cours, soit sur le bouton de création.

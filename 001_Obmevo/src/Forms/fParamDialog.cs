@@ -12,6 +12,7 @@ using Dravator.Framework.Drawing;
 using Dravator.Framework.Windows.Forms;
 using Obmevo.Data;
 using Obmevo.Utils;
+using AppContext = Obmevo.Utils.AppContext;
 using UIspw;
 using UIspw.Theme;
 
@@ -76,7 +77,7 @@ namespace Obmevo.Forms
             _backButton.Click += new EventHandler(this._backButton_Click);
 
             // Pour que la combo-liste des dossiers se referme quand on clique en dehors
-            this.CollapseAllOnControlClick();
+            BigComboBoxEx.CollapseAllOnControlClick(this);
         }
 
         #endregion Public methods
@@ -348,7 +349,7 @@ namespace Obmevo.Forms
             foreach (BigButton button in new BigButton[] { _keyLostButton, _supportButton, _helpButton, _backButton } ) {
                 button.InputControlAnchor = AnchorStyles.Top;
                 button.InputControlPercentSize = 67;
-                button.InfoControl.TextAlign = ContentAlignment.TopCenter;
+                ((Label)button.InfoControl).TextAlign = ContentAlignment.TopCenter;
                 // Each button is 15% wide and 86% high. The four together take 60% of the width,
                 // and the separators share the rest.
                 button.SetPercentOfParentSize(15, 86);
@@ -402,7 +403,7 @@ namespace Obmevo.Forms
             // _dataCombo
             this._dataCombo = new ComboBox();
             this._dataBigCombo = new BigComboBox(this._dataCombo, parent, AnchorStyles.Bottom, true);
-            this._dataBigCombo.InfoControl.TextAlign = ContentAlignment.TopCenter;
+            ((Label)this._dataBigCombo.InfoControl).TextAlign = ContentAlignment.TopCenter;
             this._dataBigCombo.CurveStyle = CurvedPanel.CurveStyleEnum.NoCurve;
             this._dataBigCombo.IsInputSquaredRatio = true;
             this._dataBigCombo.BLB.CurveStyle = CurvedPanel.CurveStyleEnum.NoCurve;
@@ -417,7 +418,7 @@ namespace Obmevo.Forms
                                     parent
                                   );
             this._synchroButton.InfoControl.Text = ApplicationResources.Instance.GetString("ParamDialog.sSynchroButton");
-            this._synchroButton.InfoControl.TextAlign = ContentAlignment.TopCenter;
+            ((Label)this._synchroButton.InfoControl).TextAlign = ContentAlignment.TopCenter;
             this._synchroButton.InputControlAnchor = AnchorStyles.Top;
             this._synchroButton.SetPercentOfParentSize(30, 30);
 

@@ -226,7 +226,7 @@ namespace Obmevo.Forms
 			// across filter changes when they are still listed.
 			List<object> selected = _parcellesBigGrid.GetSelectedItems();
 			// The scroll bar, disabled at creation, is switched on at the first binding.
-			_parcellesBigGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.Simple;
+			_parcellesBigGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.Auto;
 			_parcellesBigGrid.ShowEmptyRows = false;
 			_parcellesBigGrid.DataSource = parcelles;
 			_parcellesBigGrid.SetSelectedItems(selected);
@@ -339,7 +339,7 @@ namespace Obmevo.Forms
 			_campagneLabel.Text = ApplicationResources.Instance.GetString("ParcelleDialog.sCampagnes");
 			_campagnesCombo = new ComboBox();
 			_campagnesBigCombo = new SPWBigComboBox(_campagnesCombo, parent, AnchorStyles.Bottom, true, false);
-			_campagnesBigCombo.InfoControl.TextAlign = ContentAlignment.TopCenter;
+			((Label)_campagnesBigCombo.InfoControl).TextAlign = ContentAlignment.TopCenter;
 			_campagnesBigCombo.CurveStyle = CurvedPanel.CurveStyleEnum.None;
 			_campagnesBigCombo.IsInputSquaredRatio = false;
 			_campagnesBigCombo.InputControlPercentSize = 18.0;
@@ -373,10 +373,10 @@ namespace Obmevo.Forms
 			_parcellesBigGrid = new BigDataGrid(parent, GetPlotDataGridColumns());
 			_parcellesBigGrid.CurveStyle = CurvedPanel.CurveStyleEnum.None;
 			_parcellesBigGrid.HeaderMaxLines = 2;
-			_parcellesBigGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.Disabled;
-			_parcellesBigGrid.VerticalScrollBarButtons = BigDataGrid.ScrollBarButtons.NextPrevious;
+			_parcellesBigGrid.HaveVerticalScrollBar = BigDataGrid.Visibility.No;
+			_parcellesBigGrid.VerticalScrollBarButtons = BigDataGrid.ScrollBarButtons.NextPreviousRecord;
 			_parcellesBigGrid.MaxVisibleRows = _maxParcelles;
-			_parcellesBigGrid.SelectionMode = BigDataGrid.SelectionType.CustomCheckBoxes;
+			_parcellesBigGrid.SelectionMode = BigDataGrid.SelectionType.MultiChecked;
 
 			// The change the plot selection label's height just before the first layout
 			_selectionLabel.Height = 30;

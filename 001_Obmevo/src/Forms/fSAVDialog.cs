@@ -122,7 +122,7 @@ namespace Obmevo.Forms
 
             this._codeBigText = new BigTextBox(null, null, parent, BigControlBase.VisibleElementsEnum.InfoAndInput);
             this._codeBigText.InfoControl.Text = ApplicationResources.Instance.GetString("SAVDialog.sCodeLabel");
-            this._codeBigText.InfoControl.TextAlign = System.Drawing.ContentAlignment.TopCenter;
+            ((Label)this._codeBigText.InfoControl).TextAlign = System.Drawing.ContentAlignment.TopCenter;
             this._codeBigText.IsInputSquaredRatio = false;
             this._codeBigText.InputControlPercentSize = 70;
             this._codeBigText.InputControlAnchor = AnchorStyles.Right;
@@ -131,7 +131,7 @@ namespace Obmevo.Forms
             // use the same box. The code box gets its own box instead.
             this._keyBigText = new BigTextBox(this._keyText, null, parent, BigControlBase.VisibleElementsEnum.InfoAndInput);
             this._keyBigText.InfoControl.Text = ApplicationResources.Instance.GetString("SAVDialog.sKeyLabel");
-            this._keyBigText.InfoControl.TextAlign = System.Drawing.ContentAlignment.TopCenter;
+            ((Label)this._keyBigText.InfoControl).TextAlign = System.Drawing.ContentAlignment.TopCenter;
             this._keyBigText.IsInputSquaredRatio = false;
             this._keyBigText.InputControlPercentSize = 70;
             this._keyBigText.InputControlAnchor = AnchorStyles.Right;

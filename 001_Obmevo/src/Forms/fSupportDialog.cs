@@ -14,6 +14,7 @@ using Lanlavik.Windows.Forms;
 
 using Obmevo.Data;
 using Obmevo.Utils;
+using AppContext = Obmevo.Utils.AppContext;
 
 using Dravator.Framework;
 using Dravator.Framework.Drawing;

@@ -34,7 +34,7 @@ namespace Obmevo.Utils
         else if (ex is Data.PbfCompatibilityException)
         {
           // Only incompatible files get the dedicated caption.
-          if (((Data.PbfCompatibilityException)ex).Compatibility == Data.PbfCompatibility.Backward)
+          if (((Data.PbfCompatibilityException)ex).Compatibility == Data.PbfCompatibility.Incompatible)
           {
             UIspw.BigMessageBox.Show(ex.Message);
           }

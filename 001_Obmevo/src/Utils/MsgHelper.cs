@@ -58,12 +58,12 @@ namespace Obmevo.Utils
 
             switch (compatibilite)
             {
-                case PbfCompatibility.OutdatedForCe:
+                case PbfCompatibility.CEOutDated:
                     // Unlike the PC message, this one also names the box.
                     message = ApplicationResources.Instance.GetString("General.sPbfOutdatedCEMessage", AppContext.Instance.BoxName);
                     break;
 
-                case PbfCompatibility.OutdatedForPc:
+                case PbfCompatibility.PCOutDated:
                     message = ApplicationResources.Instance.GetString("General.sPbfOutdatedPCMessage");
                     break;
 

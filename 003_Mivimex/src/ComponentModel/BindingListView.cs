@@ -174,13 +174,16 @@ namespace Mivimex.ComponentModel
         }
         public string Filter
         {
+            // No filter reads as null, and only clearing it (as Mono's BindingSource does when it
+            // binds the list) is accepted.
             get
             {
-                throw new NotSupportedException();
+                return null;
             }
             set
             {
-                throw new NotSupportedException();
+                if (!string.IsNullOrEmpty(value))
+                    throw new NotSupportedException();
             }
         }
         public ListSortDescriptionCollection SortDescriptions

@@ -8,11 +8,8 @@ using System.Runtime.InteropServices;
 
 using Lanlavik;
 using Obmevo;
-using Obmevo.Core;
 using Obmevo.Utils;
-using Obmevo.Saga;
-using Obmevo.BO;
-using Obmevo.BL;
+using AppContext = Obmevo.Utils.AppContext;
 using Obmevo.Properties;
 
 using Dravator.Framework.Windows.Forms;
@@ -25,9 +22,7 @@ using Lanlavik.Progiciel.Windows.Forms.Extenders;
 using Dravator.Framework;
 using Dravator.Framework.IO;
 using Dravator.Framework.Drawing;
-using Obmevo.Core.Helpers;
 
-using Lib.IO.Compression;
 
 namespace Dravator.Forms
 {

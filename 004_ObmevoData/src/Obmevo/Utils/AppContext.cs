@@ -51,7 +51,7 @@ namespace Obmevo.Utils
 		/// <param name="registerResLocalized">
 		/// <c>true</c> pour enregistrer la DLL localisé, sinon <c>false</c>.
 		/// </param>
-		protected AppContext(bool registerResLocalized)
+		public AppContext(bool registerResLocalized)
 			: this()
 		{
 			// This must come after this(), which sets AppProgramPath, the folder where the
