@@ -64,12 +64,12 @@ namespace Obmevo
         [MTAThread]
         static void Main()
         {
+            // Returning here skips the finally block below, which closes what this start opens.
+            if (ApplicationManager.IsApplicationAlreadyLaunched())
+                return;
+
             try
             {
-                // Returning here still runs the finally block below.
-                if (ApplicationManager.IsApplicationAlreadyLaunched())
-                    return;
-
                 // Set before ApplicationManager.Initialize, which reads AppContext.Instance.
                 StringResources.Instance = new AppStringResources();
                 AppContext.Instance = new AppContext(true);
