@@ -39,5 +39,5 @@ export MONO_IOMAP=all LANG=fr_FR.UTF-8
 if [ -n "${DISPLAY:-}" ]; then
     exec mono /.Disk2/Prog/Obmevo.exe
 else
-    exec xvfb-run -a -s "-screen 0 800x600x24" mono /.Disk2/Prog/Obmevo.exe
+    exec xvfb-run -a -s "-screen 0 1024x600x24" mono /.Disk2/Prog/Obmevo.exe
 fi

@@ -347,7 +347,7 @@ namespace Dravator.Framework.Windows.Forms
             CheckBorderColor = Color.Black;
             _checkBox.CheckStateChanged += (s, e) => _inputControlPanel.Invalidate();
             _inputControlPanel.ContinuePaint += PaintCheck;
-            Click += (s, e) => _checkBox.Checked = !_checkBox.Checked;
+            Click += (s, e) => _checkBox.CheckState = _checkBox.Checked ? CheckState.Unchecked : CheckState.Checked;
         }
 
         public CheckBox CheckBox { get { return _checkBox; } }

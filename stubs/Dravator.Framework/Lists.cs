@@ -312,11 +312,12 @@ namespace Dravator.Framework.Windows.Forms
             FullRowSelect = true;
             HeaderStyle = ColumnHeaderStyle.None;
             MultiSelect = false;
-            Columns.Add("", 400);
         }
 
         public void AddItem(object item)
         {
+            // Clear() removes the column too.
+            if (Columns.Count == 0) Columns.Add("", Math.Max(20, ClientSize.Width - 4));
             Items.Add(new ListViewItem(item == null ? "" : item.ToString()) { Tag = item });
         }
 
