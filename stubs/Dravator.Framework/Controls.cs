@@ -391,6 +391,11 @@ namespace Dravator.Framework.Windows.Forms
         {
             TextBox.BorderStyle = BorderStyle.None;
             TextBox.TextAlign = HorizontalAlignment.Center;
+            // A text box keeps its own colours: it takes those of its part, as they change.
+            _inputControlPanel.BackColorChanged += (s, e) => TextBox.BackColor = _inputControlPanel.BackColor;
+            _inputControlPanel.ForeColorChanged += (s, e) => TextBox.ForeColor = _inputControlPanel.ForeColor;
+            TextBox.BackColor = _inputControlPanel.BackColor;
+            TextBox.ForeColor = _inputControlPanel.ForeColor;
         }
 
         public TextBox TextBox { get { return (TextBox)_inputControl; } }
