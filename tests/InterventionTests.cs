@@ -59,6 +59,11 @@ namespace Obmevo.Tests
             Assert.Equal(1, Count<InterventionAppro>());
             Assert.Equal(25f, Journal().InterventionAppros[0].Quantite);
 
+            // A change of the header alone is an edit too.
+            back.Intervention.IDOperation = "3";
+            Assert.True(back.SaveChanges());
+            Assert.Equal("3", Journal().Intervention.IDOperation);
+
             Assert.True(back.RemoveCurrent());
             Assert.Equal(0, Count<Intervention>());
             Assert.Equal(0, Count<InterventionParcelle>());

@@ -100,7 +100,11 @@ namespace Dravator.Framework.Windows.Forms
             control.Location = new Point(x, y);
         }
 
-        /// <summary>Places A against or on B.</summary>
+        /// <summary>
+        /// Places A against B: above or below it (then aligned on its left or right edge, or
+        /// centred), beside it on its left or right (then centred on its height when asked), or
+        /// centred on it.
+        /// </summary>
         public static void MagnetAtoB(this Control a, Control b, MagneticAlign align)
         {
             Rectangle rb;
@@ -135,12 +139,28 @@ namespace Dravator.Framework.Windows.Forms
                 x = rb.Right - a.Width - border;
                 y = rb.Bottom - a.Height - border;
             }
-            if ((align & MagneticAlign.CenterHorizontal) != 0) x = rb.Left + (rb.Width - a.Width) / 2;
-            if ((align & MagneticAlign.CenterVertically) != 0) y = rb.Top + (rb.Height - a.Height) / 2;
-            if ((align & MagneticAlign.Left) != 0) x = rb.Left;
-            if ((align & MagneticAlign.Right) != 0) x = rb.Right - a.Width;
-            if ((align & MagneticAlign.Top) != 0) y = rb.Top;
-            if ((align & MagneticAlign.Bottom) != 0) y = rb.Bottom - a.Height;
+            bool above = (align & MagneticAlign.Top) != 0, below = (align & MagneticAlign.Bottom) != 0;
+            bool left = (align & MagneticAlign.Left) != 0, right = (align & MagneticAlign.Right) != 0;
+            bool centered = (align & MagneticAlign.Center) != 0;
+            if (above || below)
+            {
+                // Above or below B, against its left or right edge, or centred on it.
+                y = above ? rb.Top - a.Height : rb.Bottom;
+                if (left) x = rb.Left;
+                else if (right) x = rb.Right - a.Width;
+                else if (centered) x = rb.Left + (rb.Width - a.Width) / 2;
+            }
+            else if (left || right)
+            {
+                // Beside B, centred on its height when asked.
+                x = left ? rb.Left - a.Width : rb.Right;
+                if (centered) y = rb.Top + (rb.Height - a.Height) / 2;
+            }
+            else if (centered)
+            {
+                if ((align & MagneticAlign.CenterHorizontal) != 0) x = rb.Left + (rb.Width - a.Width) / 2;
+                if ((align & MagneticAlign.CenterVertically) != 0) y = rb.Top + (rb.Height - a.Height) / 2;
+            }
             a.Location = new Point(x, y);
         }
 

@@ -435,6 +435,10 @@ namespace Obmevo.Forms
                 // current product.
                 if (_approsSource.Count > 0)
                 {
+                    // Mono's BindingSource raises no CurrentItemChanged when a property of the
+                    // current item changes, so the current product is also listened to itself.
+                    Appro.PropertyChanged += approListHandler;
+
                     if (ApproFertilisant != null)
                         ApproFertilisant.PropertyChanged += approListHandler;
 
@@ -447,6 +451,8 @@ namespace Obmevo.Forms
                 _approsSource.CurrentItemChanged -= approHandler;
                 if (_approsSource.Count > 0)
                 {
+                    Appro.PropertyChanged -= approListHandler;
+
                     if (ApproFertilisant != null)
                         ApproFertilisant.PropertyChanged -= approListHandler;
 

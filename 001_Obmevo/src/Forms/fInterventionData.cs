@@ -867,10 +867,15 @@ namespace Obmevo.Forms
 		{
 			EventHandler interventionPropertyChanged = _interventionPropertyChanged;
 			ListChangedEventHandler interventionDatasListChanged = _interventionDatas_ListChanged;
+			// Mono's BindingSource raises no CurrentItemChanged when a property of the current
+			// item changes, so the current intervention is also listened to itself.
+			PropertyChangedEventHandler currentPropertyChanged = _interventionPropertyChanged;
 			
 			if (raise)
 			{
 				_interventionsSource.CurrentItemChanged += interventionPropertyChanged;
+				if (Intervention != null)
+					Intervention.PropertyChanged += currentPropertyChanged;
 
 				if (_parcellesSource != null)
 					_parcellesSource.ListChanged += interventionDatasListChanged;
@@ -881,6 +886,8 @@ namespace Obmevo.Forms
 			else
 			{
 				_interventionsSource.CurrentItemChanged -= interventionPropertyChanged;
+				if (Intervention != null)
+					Intervention.PropertyChanged -= currentPropertyChanged;
 				
 				if (_parcellesSource != null)
 					_parcellesSource.ListChanged -= interventionDatasListChanged;
