@@ -66,8 +66,9 @@ namespace Dravator.Framework.Windows.Forms
 
             InitializeInfoControl(originalInfoControl);
             InitializeInputControl(originalInputControl);
-            if (_infoControl != null && _infoControl.Parent == null) _captionPanel.Controls.Add(_infoControl);
-            if (_inputControl != null && _inputControl.Parent == null) _inputControlPanel.Controls.Add(_inputControl);
+            // The controls given are moved into their parts, out of a parent the designer gave them.
+            if (_infoControl != null) _captionPanel.Controls.Add(_infoControl);
+            if (_inputControl != null) _inputControlPanel.Controls.Add(_inputControl);
 
             foreach (Control c in new Control[] { _captionPanel, _inputControlPanel, _infoControl, _inputControl })
             {
@@ -345,12 +346,24 @@ namespace Dravator.Framework.Windows.Forms
             _checkBox = checkBox ?? new CheckBox();
             CheckBackColor = Color.White;
             CheckBorderColor = Color.Black;
-            _checkBox.CheckStateChanged += (s, e) => _inputControlPanel.Invalidate();
+            // The pushed state shows the check: it follows the check box, and the grid may set it.
+            _checkBox.CheckStateChanged += (s, e) => Pushed = _checkBox.Checked;
             _inputControlPanel.ContinuePaint += PaintCheck;
             Click += (s, e) => _checkBox.CheckState = _checkBox.Checked ? CheckState.Unchecked : CheckState.Checked;
         }
 
         public CheckBox CheckBox { get { return _checkBox; } }
+
+        protected override bool TogglesOnClick
+        {
+            get { return false; }
+        }
+
+        public override void UpdateVisual()
+        {
+            base.UpdateVisual();
+            if (_inputControlPanel != null) _inputControlPanel.Invalidate();
+        }
         public Color CheckBackColor { get; set; }
         public Color CheckBorderColor { get; set; }
         public Color EnabledCheckBackColor { get; set; }
@@ -367,7 +380,7 @@ namespace Dravator.Framework.Windows.Forms
             {
                 e.Graphics.FillRectangle(back, box);
                 e.Graphics.DrawRectangle(pen, box);
-                if (_checkBox.Checked)
+                if (Pushed)
                 {
                     e.Graphics.DrawLines(pen, new[] {
                         new Point(box.Left + side / 5, box.Top + side / 2),
@@ -448,6 +461,11 @@ namespace Dravator.Framework.Windows.Forms
         }
 
         public BigListBox BLB { get { return _blb; } }
+
+        protected override bool TogglesOnClick
+        {
+            get { return false; }
+        }
 
         public ComboBox ComboBox { get { return _comboBox; } }
 

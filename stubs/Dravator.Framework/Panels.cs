@@ -321,10 +321,16 @@ namespace Dravator.Framework.Windows.Forms
                 _pushing = false;
                 UpdateVisual();
             }
-            if (clicked && HaveState && IsToggle)
+            if (clicked && HaveState && IsToggle && TogglesOnClick)
             {
                 Pushed = !Pushed;
             }
+        }
+
+        /// <summary>False where the control sets its pushed state itself.</summary>
+        protected virtual bool TogglesOnClick
+        {
+            get { return true; }
         }
 
         protected override void OnEnabledChanged(EventArgs e)
