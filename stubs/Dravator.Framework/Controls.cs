@@ -70,6 +70,7 @@ namespace Dravator.Framework.Windows.Forms
             if (_infoControl != null) _captionPanel.Controls.Add(_infoControl);
             if (_inputControl != null) _inputControlPanel.Controls.Add(_inputControl);
 
+            if (_infoControl != null) _infoControl.TextChanged += (s, e) => ComputeSizes(ElementToResize.All);
             foreach (Control c in new Control[] { _captionPanel, _inputControlPanel, _infoControl, _inputControl })
             {
                 if (c != null) Forward(c);
@@ -100,10 +101,11 @@ namespace Dravator.Framework.Windows.Forms
             set { _inputControlAnchor = value; ComputeSizes(ElementToResize.All); }
         }
 
+        /// <summary>The input part's share of the control, in percent; setting it leaves the squared ratio.</summary>
         public double InputControlPercentSize
         {
             get { return _inputControlPercentSize; }
-            set { _inputControlPercentSize = value; ComputeSizes(ElementToResize.All); }
+            set { _inputControlPercentSize = value; _isInputSquaredRatio = false; ComputeSizes(ElementToResize.All); }
         }
 
         public bool IsInputSquaredRatio
@@ -188,7 +190,9 @@ namespace Dravator.Framework.Windows.Forms
                 bool vertical = (_inputControlAnchor & (AnchorStyles.Left | AnchorStyles.Right)) == 0;
                 int total = vertical ? inner.Height : inner.Width;
                 int size = _isInputSquaredRatio ? (vertical ? inner.Width : inner.Height) : (int)(total * _inputControlPercentSize / 100.0);
-                size = Math.Max(0, Math.Min(total, size));
+                // One above the other, a caption that has a text keeps at least one line.
+                int captionRoom = (vertical && _infoControl != null && !string.IsNullOrEmpty(_infoControl.Text)) ? _infoControl.Font.Height + 6 : 0;
+                size = Math.Max(0, Math.Min(total - Math.Min(total, captionRoom), size));
                 if (vertical)
                 {
                     bool top = (_inputControlAnchor & AnchorStyles.Top) != 0;
