@@ -24,6 +24,19 @@ namespace Obmevo.Tests
             timer.Start();
         }
 
+        /// <summary>Runs the action once, after the given time, from the dialog loop then running.</summary>
+        public static void After(int ms, Action action)
+        {
+            var timer = new Timer { Interval = ms };
+            timer.Tick += (s, e) =>
+            {
+                timer.Stop();
+                timer.Dispose();
+                action();
+            };
+            timer.Start();
+        }
+
         /// <summary>Clicks the control as a touch on it does.</summary>
         public static void Click(Control control)
         {

@@ -38,6 +38,11 @@ namespace Dravator.Framework
             _port = port;
             _address = (address == null || address == "*") ? "127.0.0.1" : address;
             _maintenor = maintenor;
+            // The control's handle carries the messages over to this (UI) thread.
+            if (_maintenor != null && !_maintenor.IsHandleCreated)
+            {
+                IntPtr handle = _maintenor.Handle;
+            }
         }
 
         public event DataReceivedEvent DataReceived;
@@ -87,7 +92,7 @@ namespace Dravator.Framework
         {
             DataReceivedEvent handler = DataReceived;
             if (handler == null) return;
-            if (_maintenor != null && _maintenor.IsHandleCreated)
+            if (_maintenor != null)
                 _maintenor.BeginInvoke(handler, data);
             else
                 handler(data);

@@ -116,6 +116,7 @@ namespace Obmevo.Forms
             _supplyRemoveBigButton.Click += new EventHandler(_supplyRemoveBigButton_Click);
             _deleteBigButton.Click += new EventHandler(_deleteBigButton_Click);
             _paramBigButton.Click += new EventHandler(_paramBigButton_Click);
+            _paramBigButton.LongClick += new EventHandler(_paramBigButton_LongClick);
             _saveBigButton.Click += new EventHandler(_saveBigButton_Click);
             _createBigButton.Click += new EventHandler(_createBigButton_Click);
             _closeBigButton.Click += new EventHandler(_closeBigButton_Click);
@@ -959,6 +960,20 @@ namespace Obmevo.Forms
 
             // Résynchroniser les boutons
             UpdateButtonsState();
+        }
+
+        /// <summary>
+        /// A long press on Paramètres opens the dossier's preferences, which fPreference edits in
+        /// place; the alerts of the open intervention are then checked again under them.
+        /// </summary>
+        private void _paramBigButton_LongClick(object sender, EventArgs e)
+        {
+            ActionHelper.Execute(() =>
+            {
+                fPreferenceBuilder.Instance.ShowDialogEx(DataCenter.CurrentDb.Preference);
+                _data.CheckAlertesAppros();
+                UpdateBindings();
+            });
         }
 
         private void CloseData()

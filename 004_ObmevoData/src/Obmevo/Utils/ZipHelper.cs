@@ -125,12 +125,13 @@ namespace Obmevo.Utils
                         string fileName = Path.GetFileName(theEntry.Name);
                         if (fileName != String.Empty && theEntry.Name.IndexOf(".ini") < 0)
                         {
-                            string fullFileName = targetPath + "\\" + theEntry.Name; fullFileName = fullFileName.Replace("\\ ", "\\");
+                            string sep = Path.DirectorySeparatorChar.ToString();
+                            string fullFileName = targetPath + sep + theEntry.Name; fullFileName = fullFileName.Replace(sep + " ", sep);
                             // The base path ends with a separator so that a sibling folder sharing
                             // the prefix, such as C:\out2 next to C:\out, fails the StartsWith
                             // test.
-                            string basePath = Path.GetFullPath((targetPath + "\\").Replace("\\ ", "\\"));
-                            if (!basePath.EndsWith("\\")) basePath += "\\";
+                            string basePath = Path.GetFullPath((targetPath + sep).Replace(sep + " ", sep));
+                            if (!basePath.EndsWith(sep)) basePath += sep;
                             fullFileName = Path.GetFullPath(fullFileName);
                             // Once GetFullPath has resolved "..", an entry that would land outside
                             // targetPath stops the extraction; files already written stay.
