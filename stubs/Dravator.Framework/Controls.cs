@@ -280,6 +280,8 @@ namespace Dravator.Framework.Windows.Forms
 
         protected override void OnClick(EventArgs e)
         {
+            // A click ends the press: a dialog it opens must not see a long click fire behind it.
+            _longClickTimer.Stop();
             if (_longClicked || !Enabled)
             {
                 return;
