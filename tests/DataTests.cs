@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Obmevo.Data;
@@ -24,6 +25,18 @@ namespace Obmevo.Tests
             }
             DataCenter.CurrentDossier = dossiers[0];
             return dossiers[0];
+        }
+
+        /// <summary>Records and saves an intervention on a plot with its inputs, as the journal does.</summary>
+        internal static Intervention Record(Database db, string plot, params string[] appros)
+        {
+            var journal = new Obmevo.Forms.fInterventionData(db, new System.Windows.Forms.BindingSource());
+            journal.AddNew();
+            journal.Intervention.IDOperation = "1";
+            journal.AddParcelles(new List<Parcelle> { db.GetParcelle(plot) });
+            journal.AddAppros(db.GetAppros(appros.ToList()));
+            Assert.True(journal.SaveChanges());
+            return journal.Intervention;
         }
 
         [Fact]

@@ -72,12 +72,7 @@ namespace Obmevo.Tests
         {
             fCreateIntrantDialogData data = Dialog();
             Appro used = Fertiliser(data, "Engrais utilise");
-            var journal = new fInterventionData(_db, new BindingSource());
-            journal.AddNew();
-            journal.Intervention.IDOperation = "2";
-            journal.AddParcelles(new List<Parcelle> { _db.GetParcelle("P1") });
-            journal.AddAppros(new List<Appro> { _db.GetAppro(used.ID) });
-            journal.SaveChanges();
+            DataTests.Record(_db, "P1", used.ID);
             Appro unused = Fertiliser(data, "Engrais libre");
 
             data = Dialog();

@@ -31,14 +31,9 @@ namespace Obmevo.Tests
         private string SaveIntervention()
         {
             DataCenter.OpenCurrentDb();
-            Database db = DataCenter.CurrentDb;
-            var journal = new fInterventionData(db, new BindingSource());
-            journal.AddNew();
-            journal.Intervention.IDOperation = "1";
-            journal.AddParcelles(new List<Parcelle> { db.GetParcelle("P1") });
-            journal.SaveChanges();
+            string id = DataTests.Record(DataCenter.CurrentDb, "P1").ID;
             DataCenter.CloseCurrentDb();
-            return journal.Intervention.ID;
+            return id;
         }
 
         private static bool HasIntervention(string id)

@@ -23,14 +23,7 @@ namespace Obmevo.Tests
             TestEnvironment.MakePackage(stamp: DateTime.Now.AddMinutes(-5).ToString("yyyyMMdd_HHmmss"));
             _dossier = DataTests.ImportFromKey();
             DataCenter.OpenCurrentDb();
-            Database db = DataCenter.CurrentDb;
-            var journal = new fInterventionData(db, new BindingSource());
-            journal.AddNew();
-            journal.Intervention.IDOperation = "1";
-            journal.AddParcelles(new List<Parcelle> { db.GetParcelle("P1") });
-            journal.AddAppros(db.GetAppros(new List<string> { "A1" }));
-            journal.SaveChanges();
-            _interventionId = journal.Intervention.ID;
+            _interventionId = DataTests.Record(DataCenter.CurrentDb, "P1", "A1").ID;
             DataCenter.CloseCurrentDb();
         }
 
