@@ -108,5 +108,24 @@ namespace Obmevo.Tests
             Assert.Throws<Mivimex.IO.UsbKeyUnpluggedException>(() => DataCenter.ImportPbf(pbfInfo, null));
             Assert.False(DataCenter.IsDbExists);
         }
+
+        [Fact]
+        public void DossierChosenInTheSettingsIsReopenedAndKeptInSettingsIni()
+        {
+            TestEnvironment.MakePackage();
+            TestEnvironment.MakePackage(id: "D002");
+            ImportFromKey();
+            Assert.Equal(2, DataCenter.Dossiers.Count);
+
+            // fParamDialog's dossier combo, then the main form reopening the database.
+            DataCenter.CurrentDossier = DataCenter.Dossiers.Single(d => d.ID == "D002");
+            DataCenter.OpenCurrentDb();
+            Assert.Equal("Ferme D002", DataCenter.CurrentDb.Dossier.Nom);
+
+            // Quitting closes the data center, which saves Settings.ini.
+            DataCenter.Close();
+            string ini = File.ReadAllText(Path.Combine(TestEnvironment.Context.AppBasePath, "Settings.ini"));
+            Assert.Contains("BaseCourante=" + DataCenter.BuildDbFile("MGW", "D002"), ini);
+        }
     }
 }

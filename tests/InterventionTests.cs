@@ -84,5 +84,28 @@ namespace Obmevo.Tests
             Assert.Equal(0, Count<Intervention>());
             Assert.Equal(0, Count<InterventionAppro>());
         }
+
+        [Fact]
+        public void JournalIsBrowsedByDate()
+        {
+            fInterventionData data = Journal();
+            foreach (var date in new[] { new System.DateTime(2026, 3, 20), new System.DateTime(2026, 3, 10) })
+            {
+                data.AddNew();
+                data.Intervention.IDOperation = "1";
+                data.Intervention.Date = date;
+                data.AddParcelles(new List<Parcelle> { _db.GetParcelle("P1") });
+                Assert.True(data.SaveChanges());
+            }
+
+            fInterventionData journal = Journal();
+            Assert.True(journal.MoveFirst() || journal.Position == 0);
+            Assert.Equal(10, journal.Intervention.Date.Day);
+            Assert.True(journal.MoveNext());
+            Assert.Equal(20, journal.Intervention.Date.Day);
+            Assert.False(journal.MoveNext());
+            Assert.True(journal.MovePrevious());
+            Assert.Equal(10, journal.Intervention.Date.Day);
+        }
     }
 }
