@@ -109,6 +109,29 @@ namespace Obmevo.Tests
         }
 
         [Fact]
+        public void HelpIsUnpackedFromItsArchiveWhenTheHelpScreenShows()
+        {
+            Directory.CreateDirectory(TestEnvironment.Context.AppZippedHelpPath);
+            using (var zip = new ZipOutputStream(File.Create(TestEnvironment.Context.AppZippedHelpFile)))
+            {
+                zip.PutNextEntry(new ZipEntry("Isa360.htm"));
+                byte[] page = Encoding.UTF8.GetBytes("<html><body>Aide</body></html>");
+                zip.Write(page, 0, page.Length);
+            }
+            bool unpacked = false;
+            UI.WhenShown<Dravator.Forms.fHelp>(f => UI.After(500, () =>
+            {
+                unpacked = File.Exists(TestEnvironment.Context.AppHelpFile);
+                f.Close();
+            }));
+
+            Dravator.Forms.fHelpBuilder.Instance.ShowDialogEx(true);
+
+            Assert.True(unpacked);
+            Assert.False(Directory.Exists(TestEnvironment.Context.AppZippedHelpPath));
+        }
+
+        [Fact]
         public void TrayCriticalClosingClosesTheStackedForms()
         {
             var listener = new TcpListener(IPAddress.Loopback, 8000);

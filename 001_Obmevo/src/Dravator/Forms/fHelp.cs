@@ -76,6 +76,9 @@ namespace Dravator.Forms
 				// Keeps script errors in help pages from opening dialogs on the device.
 				this.webBrowser1.ScriptErrorsSuppressed = true;
 				this.webBrowser1.DocumentCompleted += new System.Windows.Forms.WebBrowserDocumentCompletedEventHandler(this.webBrowser1_DocumentCompleted);
+				// Under Mono the form itself takes no focus while the browser holds it, so the help
+				// is also unpacked when the form shows.
+				this.Shown += new System.EventHandler(this.fHelp_GotFocus);
 
 				// Must follow InitializeComponent, since the layout works on the controls created
 				// there.
