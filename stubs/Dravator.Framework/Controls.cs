@@ -261,6 +261,8 @@ namespace Dravator.Framework.Windows.Forms
             _longClickTimer.Stop();
             if (LongClick != null)
             {
+                // The long click ends the press: the dialog it may open takes the release.
+                EndPress(false);
                 _longClicked = true;
                 LongClick(this, EventArgs.Empty);
             }
