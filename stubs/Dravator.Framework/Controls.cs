@@ -314,11 +314,7 @@ namespace Dravator.Framework.Windows.Forms
         {
             _image = image;
             _disabledImage = disabledImage;
-            _inputControlPanel.ContinuePaint += (s, e) =>
-            {
-                IDrawable drawable = Enabled ? _image : (_disabledImage ?? _image);
-                if (drawable != null) drawable.DrawCenter(e.Graphics, _inputControlPanel.ClientRectangle);
-            };
+            _inputControlPanel.ContinuePaint += (s, e) => Drawables.DrawForState(e.Graphics, _inputControlPanel.ClientRectangle, Enabled, _image, _disabledImage);
             ComputeSizes(ElementToResize.All);
         }
 
@@ -598,11 +594,7 @@ namespace Dravator.Framework.Windows.Forms
         {
             _enableImage = enableImage;
             _disableImage = disableImage;
-            _inputControlPanel.ContinuePaint += (s, e) =>
-            {
-                IDrawable image = Enabled ? _enableImage : (_disableImage ?? _enableImage);
-                if (image != null) image.DrawCenter(e.Graphics, _inputControlPanel.ClientRectangle);
-            };
+            _inputControlPanel.ContinuePaint += (s, e) => Drawables.DrawForState(e.Graphics, _inputControlPanel.ClientRectangle, Enabled, _enableImage, _disableImage);
         }
 
         public IDrawable EnableImage
@@ -633,11 +625,7 @@ namespace Dravator.Framework.Windows.Forms
             var image = enableImage as AlphaImage;
             if (image != null) Size = image.Size;
             if (parentToAttach != null) parentToAttach.Controls.Add(this);
-            ContinuePaint += (s, e) =>
-            {
-                IDrawable drawable = Enabled ? _enableImage : (_disableImage ?? _enableImage);
-                if (drawable != null) drawable.DrawCenter(e.Graphics, ClientRectangle);
-            };
+            ContinuePaint += (s, e) => Drawables.DrawForState(e.Graphics, ClientRectangle, Enabled, _enableImage, _disableImage);
         }
     }
 }

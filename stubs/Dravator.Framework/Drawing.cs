@@ -14,6 +14,16 @@ namespace Dravator.Framework.Drawing
         int GetWidth();
     }
 
+    internal static class Drawables
+    {
+        /// <summary>Draws the enabled image, or the disabled one (the enabled one when there is none), centred.</summary>
+        public static void DrawForState(Graphics g, Rectangle rect, bool enabled, IDrawable enabledImage, IDrawable disabledImage)
+        {
+            IDrawable image = enabled ? enabledImage : (disabledImage ?? enabledImage);
+            if (image != null) image.DrawCenter(g, rect);
+        }
+    }
+
     public class AlphaImage : IDrawable
     {
         private static readonly Size PlaceholderSize = new Size(48, 48);

@@ -173,17 +173,13 @@ namespace Dravator.Framework.Windows.Forms
         protected override void OnPaintBackground(PaintEventArgs e)
         {
             Color outside = Parent != null ? Parent.BackColor : BackColor;
-            if (_isReallyTransparent)
-            {
-                using (var brush = new SolidBrush(outside))
-                {
-                    e.Graphics.FillRectangle(brush, ClientRectangle);
-                }
-                return;
-            }
             using (var brush = new SolidBrush(outside))
             {
                 e.Graphics.FillRectangle(brush, ClientRectangle);
+            }
+            if (_isReallyTransparent)
+            {
+                return;
             }
             e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
             var rect = new Rectangle(0, 0, Width - 1, Height - 1);

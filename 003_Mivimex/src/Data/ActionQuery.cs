@@ -95,7 +95,6 @@ namespace Mivimex.Data
 
         public DbTableMapping TableMapping { get; protected set; }
 
-
         public void Dispose()
         {
             _valueProvider = null;
