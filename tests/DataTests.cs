@@ -27,11 +27,21 @@ namespace Obmevo.Tests
             return dossiers[0];
         }
 
+        /// <summary>The sample imported from the key and its database opened, as the main form finds it.</summary>
+        internal static Database OpenSample()
+        {
+            TestEnvironment.Reset();
+            TestEnvironment.MakePackage();
+            ImportFromKey();
+            DataCenter.OpenCurrentDb();
+            return DataCenter.CurrentDb;
+        }
+
         /// <summary>Records and saves an intervention on a plot with its inputs, as the journal does.</summary>
         internal static Intervention Record(Database db, string plot, params string[] appros)
         {
             var journal = new Obmevo.Forms.fInterventionData(db, new System.Windows.Forms.BindingSource());
-            journal.AddNew();
+            Assert.True(journal.AddNew());
             journal.Intervention.IDOperation = "1";
             journal.AddParcelles(new List<Parcelle> { db.GetParcelle(plot) });
             journal.AddAppros(db.GetAppros(appros.ToList()));
@@ -92,7 +102,7 @@ namespace Obmevo.Tests
             var pbfInfo = PbfInfo.GetFileInfos(TestEnvironment.Context.UsbKeyFProdPath, true).Single();
             Assert.Equal(PbfCompatibility.CEOutDated, pbfInfo.Dossier.Compatibilite);
 
-            var e = Assert.Throws<PbfCompatibilityException>(() => DataCenter.ImportPbf(pbfInfo, null));
+            Assert.Throws<PbfCompatibilityException>(() => DataCenter.ImportPbf(pbfInfo, null));
             Assert.False(DataCenter.IsDbExists);
             Assert.Empty(Directory.GetDirectories(TestEnvironment.Context.AppBasePath));
         }
@@ -103,7 +113,7 @@ namespace Obmevo.Tests
             TestEnvironment.MakePackage();
             var pbfInfo = PbfInfo.GetFileInfos(TestEnvironment.Context.UsbKeyFProdPath, true).Single();
             // Without its read-only attribute the folder is no longer taken for the key.
-            System.Diagnostics.Process.Start("chmod", "755 \"" + TestEnvironment.Context.UsbKeyRootPath + "\"").WaitForExit();
+            TestEnvironment.Run("chmod", "755 \"" + TestEnvironment.Context.UsbKeyRootPath + "\"");
 
             Assert.Throws<Mivimex.IO.UsbKeyUnpluggedException>(() => DataCenter.ImportPbf(pbfInfo, null));
             Assert.False(DataCenter.IsDbExists);

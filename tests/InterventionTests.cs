@@ -13,11 +13,7 @@ namespace Obmevo.Tests
 
         public InterventionTests()
         {
-            TestEnvironment.Reset();
-            TestEnvironment.MakePackage();
-            DataTests.ImportFromKey();
-            DataCenter.OpenCurrentDb();
-            _db = DataCenter.CurrentDb;
+            _db = DataTests.OpenSample();
         }
 
         /// <summary>The journal as fIntervention binds it.</summary>
@@ -37,12 +33,7 @@ namespace Obmevo.Tests
         [Fact]
         public void InterventionIsRecordedSavedAgainAndDeletedWithItsPlotsAndInputs()
         {
-            fInterventionData data = Journal();
-            Assert.True(data.AddNew());
-            data.Intervention.IDOperation = "1";
-            data.AddParcelles(new List<Parcelle> { _db.GetParcelle("P1") });
-            data.AddAppros(_db.GetAppros(new List<string> { "A1" }));
-            Assert.True(data.SaveChanges());
+            DataTests.Record(_db, "P1", "A1");
 
             fInterventionData back = Journal();
             Assert.Equal(1, back.Count);

@@ -14,11 +14,7 @@ namespace Obmevo.Tests
 
         public OwnInputTests()
         {
-            TestEnvironment.Reset();
-            TestEnvironment.MakePackage();
-            DataTests.ImportFromKey();
-            DataCenter.OpenCurrentDb();
-            _db = DataCenter.CurrentDb;
+            _db = DataTests.OpenSample();
         }
 
         /// <summary>The products made on the box, as fCreateIntrantDialog binds them.</summary>

@@ -14,11 +14,7 @@ namespace Obmevo.Tests
 
         public PlotsInputsTests()
         {
-            TestEnvironment.Reset();
-            TestEnvironment.MakePackage();
-            DataTests.ImportFromKey();
-            DataCenter.OpenCurrentDb();
-            _db = DataCenter.CurrentDb;
+            _db = DataTests.OpenSample();
             _data = new fInterventionData(_db, new BindingSource());
             _data.AddNew();
             _data.Intervention.IDOperation = "1";

@@ -81,7 +81,7 @@ namespace Obmevo.Tests
             return Run("python3", args).Trim();
         }
 
-        private static string Run(string file, string args)
+        internal static string Run(string file, string args)
         {
             var info = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true };
             using (Process p = Process.Start(info))
