@@ -35,7 +35,7 @@ elif [ -d /.Disk4 ]; then
     chmod 755 /.Disk4; rm -rf /.Disk4
 fi
 
-export MONO_IOMAP=all LANG=fr_FR.UTF-8
+export MONO_IOMAP=all MONO_BROWSER_ENGINE=webkit LANG=fr_FR.UTF-8
 if [ -n "${DISPLAY:-}" ]; then
     exec mono /.Disk2/Prog/Obmevo.exe
 else

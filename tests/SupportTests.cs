@@ -132,6 +132,33 @@ namespace Obmevo.Tests
         }
 
         [Fact]
+        public void HelpAndAboutPagesCompleteAndLeaveRetourEnabled()
+        {
+            Directory.CreateDirectory(TestEnvironment.Context.AppHelpPath);
+            File.WriteAllText(TestEnvironment.Context.AppHelpFile, "<html><body><p>Aide</p></body></html>");
+            var completed = new List<string>();
+            bool helpReturnEnabled = false, aboutReturnEnabled = false;
+            UI.WhenShown<Dravator.Forms.fHelp>(f =>
+            {
+                Func<string, Control> field = name => (Control)typeof(Dravator.Forms.fHelp).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                ((WebBrowser)field("webBrowser1")).DocumentCompleted += (s, e) => completed.Add(e.Url.ToString());
+                UI.After(300, () =>
+                {
+                    helpReturnEnabled = field("_bbReturn").Enabled;
+                    UI.Click(field("_bbApropos"));
+                    aboutReturnEnabled = field("_bbReturn").Enabled;
+                    f.Close();
+                });
+            });
+
+            Dravator.Forms.fHelpBuilder.Instance.ShowDialogEx(true);
+
+            Assert.True(helpReturnEnabled);
+            Assert.True(aboutReturnEnabled);
+            Assert.Equal(new[] { "about:blank" }, completed);
+        }
+
+        [Fact]
         public void TrayCriticalClosingClosesTheStackedForms()
         {
             var listener = new TcpListener(IPAddress.Loopback, 8000);
