@@ -70,9 +70,9 @@ namespace Dravator.Framework.Windows.Forms
     }
 
     /// <summary>
-    /// Shows a form of its type: creates it, pushes it on ActiveFormsStack, raises the form's
-    /// BuilderChannel.Signal with the data, shows it modally (BuilderChannel.Closing may cancel the
-    /// close), hands BuilderChannel.Result back and pops the form.
+    /// Shows a form of its type: creates it and its window, pushes it on ActiveFormsStack, raises
+    /// the form's BuilderChannel.Signal with the data, shows it modally (BuilderChannel.Closing may
+    /// cancel the close), hands BuilderChannel.Result back and pops the form.
     /// </summary>
     public abstract class BuilderTypeWithActiveFormsStack
     {
@@ -107,6 +107,9 @@ namespace Dravator.Framework.Windows.Forms
                     }
                 };
                 stack.Push(form);
+                // A built form has its window before its signal, so that work the signal starts on
+                // another thread reaches the form through Invoke.
+                IntPtr handle = form.Handle;
                 if (channel != null)
                 {
                     channel.RaiseSignal(data);

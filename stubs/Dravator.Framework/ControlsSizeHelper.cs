@@ -103,7 +103,7 @@ namespace Dravator.Framework.Windows.Forms
         /// <summary>
         /// Places A against B: above or below it (then aligned on its left or right edge, or
         /// centred), beside it on its left or right (then centred on its height when asked), or
-        /// centred on it.
+        /// centred on its height where A stands.
         /// </summary>
         public static void MagnetAtoB(this Control a, Control b, MagneticAlign align)
         {
@@ -158,8 +158,8 @@ namespace Dravator.Framework.Windows.Forms
             }
             else if (centered)
             {
-                if ((align & MagneticAlign.CenterHorizontal) != 0) x = rb.Left + (rb.Width - a.Width) / 2;
-                if ((align & MagneticAlign.CenterVertically) != 0) y = rb.Top + (rb.Height - a.Height) / 2;
+                // On B's row where A stands (a label beside its box), centred on B's height.
+                y = rb.Top + (rb.Height - a.Height) / 2;
             }
             a.Location = new Point(x, y);
         }
@@ -193,9 +193,9 @@ namespace Dravator.Framework.Windows.Forms
         }
 
         /// <summary>
-        /// Lays the controls out from top to bottom over their parent's height: a control of
-        /// weight 0 keeps its height, the others share the rest by weight; margin is the gap
-        /// between two controls.
+        /// Lays the controls out from top to bottom over their parent's height: a control at 0
+        /// keeps its height, one between 0 and 100 takes that percent of the parent's height, and
+        /// those at 100 share what the others leave; margin is the gap between two controls.
         /// </summary>
         public static void LayoutVertically(this List<Control> controls, List<double> percents, int margin = 0)
         {
@@ -233,20 +233,21 @@ namespace Dravator.Framework.Windows.Forms
             if (controls.Count == 0) return;
             Size parent = ParentSize(controls);
             int total = vertical ? parent.Height : parent.Width;
+            var sizes = new int?[controls.Count];
             int fixedSize = 0;
             double weightSum = 0;
             for (int i = 0; i < controls.Count; i++)
             {
                 double weight = i < weights.Count ? weights[i] : 0;
-                if (weight <= 0) fixedSize += vertical ? controls[i].Height : controls[i].Width;
-                else weightSum += weight;
+                if (weight >= 100) { weightSum += weight; continue; }
+                sizes[i] = weight <= 0 ? (vertical ? controls[i].Height : controls[i].Width) : (int)(total * weight / 100.0);
+                fixedSize += sizes[i].Value;
             }
             int free = Math.Max(0, total - fixedSize - margin * (controls.Count - 1));
             int position = 0;
             for (int i = 0; i < controls.Count; i++)
             {
-                double weight = i < weights.Count ? weights[i] : 0;
-                int size = weight <= 0 ? (vertical ? controls[i].Height : controls[i].Width) : (int)(free * weight / weightSum);
+                int size = sizes[i] ?? (int)(free * weights[i] / weightSum);
                 if (vertical) controls[i].Bounds = new Rectangle(controls[i].Left, position, controls[i].Width, size);
                 else controls[i].Bounds = new Rectangle(position, controls[i].Top, size, controls[i].Height);
                 position += size + margin;
