@@ -137,13 +137,16 @@ namespace Obmevo.Tests
             Directory.CreateDirectory(TestEnvironment.Context.AppHelpPath);
             File.WriteAllText(TestEnvironment.Context.AppHelpFile, "<html><body><p>Aide</p></body></html>");
             var completed = new List<string>();
+            string helpShown = null;
             bool helpReturnEnabled = false, aboutReturnEnabled = false;
             UI.WhenShown<Dravator.Forms.fHelp>(f =>
             {
                 Func<string, Control> field = name => (Control)typeof(Dravator.Forms.fHelp).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
-                ((WebBrowser)field("webBrowser1")).DocumentCompleted += (s, e) => completed.Add(e.Url.ToString());
+                var browser = (WebBrowser)field("webBrowser1");
+                browser.DocumentCompleted += (s, e) => completed.Add(e.Url.ToString());
                 UI.After(300, () =>
                 {
+                    helpShown = Convert.ToString(browser.Url);
                     helpReturnEnabled = field("_bbReturn").Enabled;
                     UI.Click(field("_bbApropos"));
                     aboutReturnEnabled = field("_bbReturn").Enabled;
@@ -153,6 +156,7 @@ namespace Obmevo.Tests
 
             Dravator.Forms.fHelpBuilder.Instance.ShowDialogEx(true);
 
+            Assert.EndsWith("/Help/Isa360.htm", helpShown);
             Assert.True(helpReturnEnabled);
             Assert.True(aboutReturnEnabled);
             Assert.Equal(new[] { "about:blank" }, completed);

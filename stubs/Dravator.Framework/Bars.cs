@@ -40,7 +40,10 @@ namespace Dravator.Framework.Windows.Forms
         }
     }
 
-    /// <summary>Big controls of which one at most is selected (pushed); a click selects one.</summary>
+    /// <summary>
+    /// Big controls of which one at most is selected (pushed); a click selects one, and so does
+    /// pushing one.
+    /// </summary>
     public class BigControlBaseRadioGroup
     {
         private readonly List<BigControlBase> _controls = new List<BigControlBase>();
@@ -71,6 +74,10 @@ namespace Dravator.Framework.Windows.Forms
         {
             _controls.Add(control);
             control.Pushed = control == _selectedControl;
+            control.PushedChanged += (s, e) =>
+            {
+                if (control.Pushed && control != _selectedControl) SelectedControl = control;
+            };
             control.Click += (s, e) =>
             {
                 var clicked = (BigControlBase)s;

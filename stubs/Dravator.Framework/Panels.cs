@@ -254,9 +254,13 @@ namespace Dravator.Framework.Windows.Forms
                 {
                     _pushed = value;
                     UpdateVisual();
+                    if (PushedChanged != null) PushedChanged(this, EventArgs.Empty);
                 }
             }
         }
+
+        /// <summary>Lets a radio group select the member that code pushes.</summary>
+        internal event EventHandler PushedChanged;
 
         public CurvedPanelStateEnum CurvedPanelState
         {
