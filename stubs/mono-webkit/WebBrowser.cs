@@ -19,7 +19,7 @@ namespace Mono.WebKit
     {
         private const int TextMargin = 4;
         private Control _control;
-        private Page _page;
+        private readonly Page _page;
         private string _text = "";
         private int _offset;
 
@@ -49,7 +49,7 @@ namespace Mono.WebKit
         }
 
         /// <summary>The page's text: tags dropped (head, script and style with their content), entities decoded.</summary>
-        internal static string ToText(string html)
+        private static string ToText(string html)
         {
             string text = Regex.Replace(html, @"<(head|script|style)\b.*?</\1\s*>", "", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             text = Regex.Replace(text, @"\s+", " ");
@@ -79,14 +79,20 @@ namespace Mono.WebKit
             Go(url);
         }
 
+        /// <summary>The width the text wraps to, inside the margins.</summary>
+        private int TextWidth
+        {
+            get { return Math.Max(1, _control.ClientSize.Width - 2 * TextMargin); }
+        }
+
         private int TextHeight(Graphics g)
         {
-            return (int)Math.Ceiling(g.MeasureString(_text, _control.Font, Math.Max(1, _control.ClientSize.Width - 2 * TextMargin)).Height);
+            return (int)Math.Ceiling(g.MeasureString(_text, _control.Font, TextWidth).Height);
         }
 
         private void OnPaint(object sender, PaintEventArgs e)
         {
-            var area = new RectangleF(TextMargin, TextMargin - _offset, Math.Max(1, _control.ClientSize.Width - 2 * TextMargin), TextHeight(e.Graphics) + TextMargin);
+            var area = new RectangleF(TextMargin, TextMargin - _offset, TextWidth, TextHeight(e.Graphics) + TextMargin);
             using (var brush = new SolidBrush(_control.ForeColor))
             {
                 e.Graphics.DrawString(_text, _control.Font, brush, area);
