@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -138,7 +139,7 @@ namespace Obmevo.Tests
             File.WriteAllText(TestEnvironment.Context.AppHelpFile, "<html><body><p>Aide</p></body></html>");
             var completed = new List<string>();
             string helpShown = null;
-            bool helpReturnEnabled = false, aboutReturnEnabled = false;
+            bool helpReturnEnabled = false, aboutReturnEnabled = false, helpBackInPanel = false;
             UI.WhenShown<Dravator.Forms.fHelp>(f =>
             {
                 Func<string, Control> field = name => (Control)typeof(Dravator.Forms.fHelp).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
@@ -150,6 +151,8 @@ namespace Obmevo.Tests
                     helpReturnEnabled = field("_bbReturn").Enabled;
                     UI.Click(field("_bbApropos"));
                     aboutReturnEnabled = field("_bbReturn").Enabled;
+                    UI.Click(field("_bbHelp"));
+                    helpBackInPanel = new Rectangle(Point.Empty, browser.Parent.ClientSize).Contains(browser.Bounds);
                     f.Close();
                 });
             });
@@ -159,7 +162,8 @@ namespace Obmevo.Tests
             Assert.EndsWith("/Help/Isa360.htm", helpShown);
             Assert.True(helpReturnEnabled);
             Assert.True(aboutReturnEnabled);
-            Assert.Equal(new[] { "about:blank" }, completed);
+            Assert.True(helpBackInPanel);
+            Assert.Equal(new[] { "about:blank", helpShown }, completed);
         }
 
         [Fact]

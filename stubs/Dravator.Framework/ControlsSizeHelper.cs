@@ -210,7 +210,7 @@ namespace Dravator.Framework.Windows.Forms
         /// <summary>
         /// Lays the controls out from a spec such as "7.5, *": a number is a percent of the
         /// parent's height, 0 keeps the control's height, * shares the rest; each control then
-        /// takes percentOfParent percent of the parent's width, centred (0 keeps its width).
+        /// takes percentOfParent percent of the parent's width (0 keeps its width), centred.
         /// </summary>
         public static void LayoutVertically(this List<Control> controls, string spec, int percentOfParent)
         {
@@ -283,7 +283,7 @@ namespace Dravator.Framework.Windows.Forms
             {
                 int size = sizes[i] ?? star;
                 int crossSize = percentOfParent > 0 ? (int)(cross * percentOfParent / 100.0) : (vertical ? controls[i].Width : controls[i].Height);
-                int crossPosition = percentOfParent > 0 ? (cross - crossSize) / 2 : (vertical ? controls[i].Left : controls[i].Top);
+                int crossPosition = (cross - crossSize) / 2;
                 controls[i].Bounds = vertical
                     ? new Rectangle(crossPosition, position, crossSize, size)
                     : new Rectangle(position, crossPosition, size, crossSize);
