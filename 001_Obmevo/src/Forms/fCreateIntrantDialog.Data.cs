@@ -377,7 +377,12 @@ namespace Obmevo.Forms
             RaiseApproChanged(false);
             try
             {
-                _approsSource.MoveNext();
+                // An unmodified new product is discarded instead of being kept while moving on.
+                // Removing it leaves the binding source on the row that followed it.
+                if (_isCreating)
+                    _approsSource.RemoveCurrent();
+                else
+                    _approsSource.MoveNext();
 
                 _isCreating = false;
                 _isEditing = false;
