@@ -297,9 +297,9 @@ namespace Obmevo.Forms
                             {
                                 // The family is ticked only when some family is already checked;
                                 // with none checked, the filter is left as it is. The index comes
-                                // from Db.FamillesAppro, and -1 (family not found) ticks nothing.
+                                // from the bound family list, and -1 (family not found) ticks nothing.
                                 FamilleAppro famAppro = _data.Db.GetFamilleAppro(appro.IDFamille);
-                                int indexOfFam = _data.Db.FamillesAppro.IndexOf(famAppro);
+                                int indexOfFam = _data.Db.GetFamillesAppro(true).IndexOf(famAppro);
 
                                 if (indexOfFam != -1)
                                 {
