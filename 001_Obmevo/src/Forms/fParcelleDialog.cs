@@ -137,13 +137,15 @@ namespace Obmevo.Forms
 
 		private void Filter_ItemCheck(object sender, ItemCheckEventArgs e)
 		{
-			ActionHelper.Execute(() =>
+			// The checked state changes only after ItemCheck returns, so the rebuild is posted
+			// to run once the new state is in place.
+			this.BeginInvoke((MethodInvoker)(() => ActionHelper.Execute(() =>
 			{
 				using (new WaitCursor())
 				{
 					this.BindParcelles();
 				}
-			});
+			})));
 		}
 
 		private void _parcellesBigGrid_SelectionChanged(object sender, BigDataGrid.SelectionChangedEventArgs e)
