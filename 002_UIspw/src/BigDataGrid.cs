@@ -631,12 +631,14 @@ namespace UIspw {
 		/// list.
 		/// </summary>
 		private void OnDataMemberChanged(EventArgs e) {
-			SetFirstItemIndex(0, false);
+			_firstItemIndex = 0;
+			UpdateVerticalScrollBarAvailability();
 			RebuildColumns();
 		}
 
 		private void OnDataSourceChanged(EventArgs e) {
-			SetFirstItemIndex(0, false);
+			_firstItemIndex = 0;
+			UpdateVerticalScrollBarAvailability();
 			RebuildColumns();
 		}
 
