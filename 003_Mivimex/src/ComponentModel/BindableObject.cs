@@ -101,10 +101,11 @@ namespace Mivimex.ComponentModel
 
 		public virtual void CancelEdit()
 		{
-			// The snapshot is kept until EndEdit, so CancelEdit can be repeated. No
+			// The snapshot is released once restored, so the next BeginEdit takes a fresh one. No
 			// PropertyChanged is raised for the restored values.
 			if (_memento != null)
 				_values = GetClones(_memento);
+			_memento = null;
 		}
 
 		public virtual void EndEdit()
