@@ -179,7 +179,16 @@ namespace Mivimex.Csv
             // EnumerateRows is called.
             while (!EndOfRows)
             {
-                yield return ReadRow();
+                CsvRow row;
+                try
+                {
+                    row = ReadRow();
+                }
+                catch (EndOfStreamException)
+                {
+                    break;
+                }
+                yield return row;
             }
         }
         public CsvRow ReadRow()
@@ -193,6 +202,15 @@ namespace Mivimex.Csv
             else if (_firstRow == null)
             {
                 var rowValues = new List<string>(_stream.EnumerateRowValues(false));
+                while ((rowValues.Count == 0) && !_reader.EndOfStream)
+                {
+                    rowValues = new List<string>(_stream.EnumerateRowValues(false));
+                }
+                if (rowValues.Count == 0)
+                {
+                    // Only blank lines remained.
+                    throw new EndOfStreamException();
+                }
                 return new CsvRow(_columns, rowValues, ++_rowCount);
             }
             else
