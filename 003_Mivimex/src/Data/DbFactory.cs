@@ -287,13 +287,13 @@ namespace Mivimex.Data
                 // "IN (@ids)" then reads "IN (NULL)", which matches no row.
                 if (nameBuilder.Length == 0)
                 {// le paramètre de la clause IN n'a aucune incidence sur le SQL
-                    // Replace is plain text and hits every occurrence, including inside a longer
-                    // name that starts with the same text, such as @id inside @ids.
-                    commandText = commandText.Replace(parameterName, "NULL");
+                    // Replace hits every occurrence of the whole name, but not a longer name that
+                    // starts with the same text, such as @ids for @id.
+                    commandText = Regex.Replace(commandText, "(?<!@)" + Regex.Escape(parameterName) + "(?![a-zA-Z_0-9])", "NULL");
                 }
                 else
                 {
-                    commandText = commandText.Replace(parameterName, nameBuilder.ToString());
+                    commandText = Regex.Replace(commandText, "(?<!@)" + Regex.Escape(parameterName) + "(?![a-zA-Z_0-9])", nameBuilder.ToString());
                 }
             }
             else if (parameterValue is DbParameter)
@@ -459,7 +459,7 @@ namespace Mivimex.Data
                 // A name is @ followed by a letter or underscore, then letters, digits or
                 // underscores. Matching is purely textual, so an @name inside a string literal or
                 // a comment also counts.
-                const string expression = @"@[a-zA-Z_]+[a-zA-Z_0-9]*";
+                const string expression = @"(?<!@)@[a-zA-Z_]+[a-zA-Z_0-9]*";
 
                 _parameterNameRegex = new Regex(expression, RegexOptions.Compiled);
             }
