@@ -478,10 +478,10 @@ namespace Mivimex.Data
         /// <returns>An <see cref="IEnumerable&lt;String&gt;"/> of the statements.</returns>
         private IEnumerable<string> EnumerateStatements(StreamReader reader)
         {
-            // Lines are trimmed and joined with one space. Blank lines and lines starting with
+            // Lines are trimmed and joined with a line break. Blank lines and lines starting with
             // "--" are dropped, and only a line that is exactly GO (any case) ends a statement.
             // For example the lines "CREATE TABLE T (", "  A INT", ")", "GO" give the single
-            // statement "CREATE TABLE T ( A INT )". Repeated GO lines yield no empty statement,
+            // statement "CREATE TABLE T (\nA INT\n)". Repeated GO lines yield no empty statement,
             // and text after the last GO is still returned.
             var builder = new StringBuilder();
             while (!reader.EndOfStream)
@@ -507,7 +507,7 @@ namespace Mivimex.Data
                 {
                     if (builder.Length != 0)
                     {
-                        builder.Append(" ");
+                        builder.Append("\n");
                     }
                     builder.Append(line);
                 }
