@@ -63,9 +63,12 @@ namespace Mivimex.Data
 			if (schema == null)
 				throw new InvalidOperationException("Le gestionnaire de schéma est introuvable.");
 
+			bool created = false;
+
 			try
 			{
 				CreateCore(path, overwrite);
+				created = true;
 
 				_manager = new SqlCeManager(path);
 
@@ -74,11 +77,11 @@ namespace Mivimex.Data
 			catch
 			{
 				// Close marks this instance disposed, so after a failed Create it cannot be
-				// reused. The file at path is then deleted so that a database without its schema
+				// reused. A file created here is then deleted so that a database without its schema
 				// is not left behind.
 				Close();
 
-				if (File.Exists(path))
+				if (created && File.Exists(path))
 					File.Delete(path);
 
 				throw;
