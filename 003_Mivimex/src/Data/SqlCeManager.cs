@@ -63,7 +63,7 @@ namespace Mivimex.Data
                 throw new FileNotFoundException();
             }
 
-            return String.Format("Data source='{0}'", path);
+            return String.Format("Data source='{0}'", path.Replace("'", "''"));
         }
 
         /// <summary>
