@@ -290,7 +290,7 @@ namespace Mivimex.IO
                 {
                     return null;
                 }
-                return keys[intIndex];
+                return keys.GetKey(intIndex);
             }
             catch
             {
