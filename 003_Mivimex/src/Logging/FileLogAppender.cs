@@ -82,7 +82,7 @@ namespace Mivimex.Logging
             }
 
             // A missing directory drops the message silently. The directory is never created here.
-            if (!Directory.Exists(Path.GetDirectoryName(_filename)))
+            if (!String.IsNullOrEmpty(Path.GetDirectoryName(_filename)) && !Directory.Exists(Path.GetDirectoryName(_filename)))
             {
                 return;
             }
