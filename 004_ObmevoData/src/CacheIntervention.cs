@@ -224,9 +224,9 @@ namespace Obmevo.Data
 				}
 			}
 
-			// Derived caches are only rebuilt when new usages arrived. Alerts are always dropped
+			// Derived caches are only rebuilt when a culture entry was stored. Alerts are always dropped
 			// because the set of cultures changed.
-			if (usages.Count != 0)
+			if (usages.Count != 0 || idCultures.Count == 1)
 				ClearCaches();
 
 			ClearAlertes();
