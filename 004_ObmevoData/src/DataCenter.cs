@@ -645,10 +645,19 @@ namespace Obmevo.Data
             {
                 ReplaceDb(dbFile, pbfFile, () =>
                 {
-                    ZipHelper.UnZipFiles(bddRescueFile, dbPath);
-                    // The unpacked database must open and hold this same dossier; otherwise
-                    // ReplaceDb puts the previous files back.
-                    CheckDb(radical, idDossier);
+                    try
+                    {
+                        ZipHelper.UnZipFiles(bddRescueFile, dbPath);
+                        // The unpacked database must open and hold this same dossier; otherwise
+                        // ReplaceDb puts the previous files back.
+                        CheckDb(radical, idDossier);
+                    }
+                    catch
+                    {
+                        if (dbFile != null && File.Exists(dbFile)) File.Delete(dbFile);
+                        foreach (string file in Directory.GetFiles(dbPath, "*.pbf")) File.Delete(file);
+                        throw;
+                    }
                 });
                 _dossiers = null;
             }
@@ -709,6 +718,7 @@ namespace Obmevo.Data
 
             string dbZipFile = null;
             string pbiZipFile = null;
+            bool keepZips = false;
             try
             {
                 var now = DateTime.Now;
@@ -721,6 +731,7 @@ namespace Obmevo.Data
                 ExportPbi(pbiZipFile);
                 usb.CheckUsbKey();
                 if (notifier != null) notifier.NotifyProgressing();
+                keepZips = true;
                 OnAfterSynchronizeToPc(radical, idDossier);
                 usb.CheckUsbKey();
                 if (notifier != null) notifier.NotifyProgressing();
@@ -729,8 +740,8 @@ namespace Obmevo.Data
             {
                 // Only zips that were fully created are deleted; a null name means that step was
                 // never reached.
-                if (dbZipFile != null && File.Exists(dbZipFile)) File.Delete(dbZipFile);
-                if (pbiZipFile != null && File.Exists(pbiZipFile)) File.Delete(pbiZipFile);
+                if (!keepZips && dbZipFile != null && File.Exists(dbZipFile)) File.Delete(dbZipFile);
+                if (!keepZips && pbiZipFile != null && File.Exists(pbiZipFile)) File.Delete(pbiZipFile);
 
                 if (!usb.UsbKeyPlugged && !(exc is UsbKeyUnpluggedException))
                     throw new UsbKeyUnpluggedException(exc);
