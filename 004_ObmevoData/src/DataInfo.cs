@@ -102,7 +102,7 @@ namespace Obmevo.Data
                 string typeName = TypeName;
                 if (typeName == null) return valueText;
 
-                Type type = Type.GetType(typeName, false);
+                Type type = Type.GetType(typeName, false) ?? Type.GetType("System." + typeName, false);
                 if (type == null) return valueText;
 
                 try
