@@ -44,10 +44,11 @@ namespace Obmevo.Data
         {
             // HAVING keeps a product only if it has a usage for the target on every listed crop.
             // With three crops and @NbCultures = 3, a product with usages on two of them is left
-            // out. A duplicated usage on one crop would be counted twice.
+            // out. Usages are made distinct first, as SQL Server Compact has no COUNT(DISTINCT), so
+            // a duplicated usage on one crop is counted once.
             string selectText = @"
                 SELECT Appro.ID FROM Appro
-                INNER JOIN Usage ON Appro.ID = Usage.IDAppro
+                INNER JOIN (SELECT DISTINCT IDAppro, IDCulture, IDCible FROM Usage) AS Usage ON Appro.ID = Usage.IDAppro
                 WHERE ((Appro.DateFinUtilisation IS NULL) OR (Appro.DateFinUtilisation >= @DateIntervention))
                     AND (Usage.IDCible = @IDCible) AND (Usage.IDCulture IN (@IDCultures))
                 GROUP BY Appro.ID
