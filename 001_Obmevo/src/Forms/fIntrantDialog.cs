@@ -150,13 +150,15 @@ namespace Obmevo.Forms
 
         private void Filter_ItemCheck(object sender, ItemCheckEventArgs e)
         {
-            ActionHelper.Execute(() =>
+            // The checked state changes only after ItemCheck returns, so the rebuild is posted
+            // to run once the new state is in place.
+            BeginInvoke((MethodInvoker)(() => ActionHelper.Execute(() =>
             {
                 using( new WaitCursor() )
                 {
                     BindIntrants();
                 }
-            });
+            })));
         }
 
         private void _approsBigGrid_CellSynchronized(object sender, EventArgs e)
