@@ -48,6 +48,9 @@ namespace Obmevo.Tests
             Assert.Equal(0, list[0].Nombre);
             Assert.Equal("La Côte", list[1].Nom);
             Assert.Equal(3.0, list[1].Surface);
+
+            // A blank line after the last row ends the table.
+            Assert.Equal(2, DataHelper.GetList<CsvPlot>(Tsv(tsv + "\r\n"), new CsvSettings(true), CultureInfo.InvariantCulture).Count);
         }
 
         [Fact]

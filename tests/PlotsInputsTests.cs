@@ -1,8 +1,13 @@
+using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
+using Dravator.Framework.Windows.Forms;
 using Obmevo.Data;
 using Obmevo.Forms;
+using UIspw;
 using Xunit;
 
 namespace Obmevo.Tests
@@ -42,6 +47,35 @@ namespace Obmevo.Tests
             _data.CheckAlertesAppro(input);
             List<AlerteSaisie> alerts = _data.CacheIntervention.GetAlertesAppro(input) ?? new List<AlerteSaisie>();
             return alerts.Select(a => a.TypeAlerte).ToList();
+        }
+
+        /// <summary>Ticks the filter's row in the dialog as it shows and hands back what its grid lists then.</summary>
+        private IEnumerable TickFilter<TForm>(BuilderTypeWithActiveFormsStack builder, string filter, Func<object, bool> row, string grid) where TForm : Form
+        {
+            IEnumerable listed = null;
+            UI.WhenShown<TForm>(f =>
+            {
+                Func<string, object> field = name => typeof(TForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+                ((ListView)field(filter)).Items.Cast<ListViewItem>().Single(i => row(i.Tag)).Checked = true;
+                UI.After(200, () =>
+                {
+                    listed = (IEnumerable)((BigDataGrid)field(grid)).DataSource;
+                    f.Close();
+                });
+            });
+            object result = null;
+            builder.ShowDialogEx(_data, ref result);
+            return listed;
+        }
+
+        [Fact]
+        public void TickedFilterListsItsRowsAtOnce()
+        {
+            IEnumerable plots = TickFilter<fParcelleDialog>(fParcelleDialogBuilder.Instance, "_culturesList", c => ((Culture)c).ID == "BLE", "_parcellesBigGrid");
+            Assert.Equal(new[] { "P1" }, plots.Cast<Parcelle>().Select(p => p.ID));
+
+            IEnumerable inputs = TickFilter<fIntrantDialog>(fIntrantDialogBuilder.Instance, "_famillesList", f => ((FamilleAppro)f).ID == "3", "_approsBigGrid");
+            Assert.Equal(new[] { "A5" }, inputs.Cast<Appro>().Select(a => a.ID));
         }
 
         [Fact]

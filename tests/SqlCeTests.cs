@@ -94,6 +94,12 @@ namespace Obmevo.Tests
                     new DbPlot { ID = "P2", Nom = "La Côte", Surface = 3f });
             }
 
+            // Creating it again without overwrite is refused and leaves it as it was.
+            using (var db = new TestDatabase())
+            {
+                Assert.Throws<InvalidOperationException>(() => db.Create(path, false));
+            }
+
             using (var db = new TestDatabase())
             {
                 db.Open(path);

@@ -57,6 +57,34 @@ namespace Obmevo.Tests
             Assert.False(DataCenter.CanSynchronizeToPc("MGW", "D001"));
         }
 
+        /// <summary>Takes the key out as the given step is reported.</summary>
+        private class Unplugging : ProgressNotifier
+        {
+            private int _step;
+
+            public Unplugging(int step)
+            {
+                _step = step;
+            }
+
+            public override void NotifyProgressing()
+            {
+                base.NotifyProgressing();
+                if (--_step == 0) TestEnvironment.Run("chmod", "755 \"" + TestEnvironment.Context.UsbKeyRootPath + "\"");
+            }
+        }
+
+        [Fact]
+        public void KeyUnpluggedOnceTheDossierIsEmptiedKeepsItsRescueCopies()
+        {
+            // The third step is the export; the interventions are deleted right after it.
+            Assert.Throws<Mivimex.IO.UsbKeyUnpluggedException>(() => DataCenter.SynchronizeToPc("MGW", "D001", new Unplugging(3)));
+
+            Assert.False(DataCenter.CanSynchronizeToPc("MGW", "D001"));
+            PbiInfo rescue = PbiInfo.GetInfos(DataCenter.BuildDbPath("MGW", "D001")).Single();
+            Assert.Contains(_interventionId, ReadEntry(rescue.Filename, "PBI.xml"));
+        }
+
         [Fact]
         public void NewerPackageReplacesTheDossierAnOlderOneIsRefused()
         {
