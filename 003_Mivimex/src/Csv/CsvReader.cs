@@ -179,16 +179,7 @@ namespace Mivimex.Csv
             // EnumerateRows is called.
             while (!EndOfRows)
             {
-                CsvRow row;
-                try
-                {
-                    row = ReadRow();
-                }
-                catch (EndOfStreamException)
-                {
-                    break;
-                }
-                yield return row;
+                yield return ReadRow();
             }
         }
         public CsvRow ReadRow()
@@ -202,15 +193,6 @@ namespace Mivimex.Csv
             else if (_firstRow == null)
             {
                 var rowValues = new List<string>(_stream.EnumerateRowValues(false));
-                while ((rowValues.Count == 0) && !_reader.EndOfStream)
-                {
-                    rowValues = new List<string>(_stream.EnumerateRowValues(false));
-                }
-                if (rowValues.Count == 0)
-                {
-                    // Only blank lines remained.
-                    throw new EndOfStreamException();
-                }
                 return new CsvRow(_columns, rowValues, ++_rowCount);
             }
             else

@@ -198,7 +198,9 @@ namespace Mivimex.Csv
                     
                 case 5:
                     endOfRow        = true;
-                    SkipEndOfRow();
+                    // Blank lines after the row are skipped with its end, so a file whose last
+                    // lines are blank is at its end once its last row is read.
+                    while (SkipEndOfRow()) { }
                     break;
                     
                 default:

@@ -817,16 +817,7 @@ namespace Mivimex.Data
                 return false;
             }
 
-            try
-            {
-                _row = _reader.ReadRow();
-            }
-            catch (EndOfStreamException)
-            {
-                // Only blank lines remained.
-                _hasRows = false;
-                return false;
-            }
+            _row = _reader.ReadRow();
 
             // The counter starts at -1. It becomes 1 after the first successful Read and n after n
             // reads, and stays -1 if no row was ever read.
